@@ -1,0 +1,6 @@
+namespace Export.Model {
+    
+    public delegate void OnUserChecked(object sender);
+
+	public enum KeyvalueTreeNodeType { CategoryNode = 0, GroupNode, KeyvalueNode};
+}

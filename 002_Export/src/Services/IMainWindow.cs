@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace Export.Services
+{
+    public interface IMainWindow
+    {
+		void Close();
+	    bool? DialogResult { get; set; }
+	}
+}

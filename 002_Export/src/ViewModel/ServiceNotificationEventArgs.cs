@@ -1,0 +1,13 @@
+using System;
+
+namespace Export.ViewModel
+{
+    public class ServiceNotificationEventArgs : EventArgs
+    {
+        public ServiceNotificationEventArgs(string msg)
+        {
+            Message = msg;
+        }
+        public string Message { get;private set; }
+    }
+}

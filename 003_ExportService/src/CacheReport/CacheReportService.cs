@@ -1,0 +1,872 @@
+using ExportService.Core;
+using ExportService.Data;
+using ExportService.Model;
+using ExportService.Services;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace ExportService.CacheReport
+{
+    public class CacheReportService
+    {
+        private const int BatchMinDayNo = 10;
+
+        private DbProvider dbProvider;
+
+        private readonly List<string> broilerFilteredKeyvalue = new List<string>() {
+            "BirdsAliveAsHatched",
+            "BroilerGroupWeightAsHatched",
+            "WeightAsHatched",
+            "FeedPerAnimal",
+            "FeedPerBirdBtnAsHatched",
+            "WaterPerAnimal",
+            "WaterPerBirdBtnAsHatched",
+            "BroilerGroupFcr",
+            "FCRAsHatched",
+            "BroilerGroupPef",
+            "PEFAsHatched",
+            "BroilerGroupMortalityAsHatched",
+            "MortalityAsHatched",
+            };
+        private readonly List<string> breederFilteredKeyvalue = new List<string>() {
+            "BirdsAliveFemale",
+            "BirdsAliveMale",
+            "HenHousedPerDay",
+            "HenHousedPerWeek",
+            "EggsPerBirdPerWeek",
+            "BreederGroupWeightFemale",
+            "BreederGroupWeightMale",
+            "FeedPerAnimalFemale",
+            "FeedPerAnimalMale",
+            "BreederGroupMortalityFemale",
+            "BreederGroupMortalityMale",
+            "HenDayPerDayFemale",
+            "HenDayPerWeekFemale",
+            "EggsPerBirdPerWeekFemale",
+            "WeightFemale",
+            "WeightMale",
+            "FeedPerBirdPerDayFemale",
+            "FeedPerBirdPerDayMale",
+            "MortalityFemale",
+            "MortalityMale"
+        };
+        private readonly List<string> airCleanFilteredKeyvalue = new List<string>() {
+            "Conductivity1",
+            "Conductivity2"
+        };
+
+        private string currentFarm = string.Empty;
+
+        public CacheReportService(ISourceProvider prov, string farm)
+        {
+            dbProvider = prov as DbProvider;
+            currentFarm = farm;
+        }
+
+        protected LoggerService Log
+        {
+            get
+            {
+                return LoggerService.Instance;
+            }
+        }
+
+        public void ExecuteCacheReport()
+        {
+            Log.Debug(string.Format("Creating cache report for {0}", currentFarm), 55, "ExecuteCacheReport");
+            if (string.IsNullOrEmpty(currentFarm))
+                return;
+            List<LocationData> locations = new List<LocationData>();
+            if(dbProvider.GetLocations(string.Empty, ref locations) != ErrorCode.OK)
+            {
+                Log.Error(string.Format("{0}: Failed to get locations from database", currentFarm), 65, "ExecuteCacheReport");
+                return;
+            }
+            IEnumerable<LocationData> locationlist = locations.Where(x => x.LocationId.Contains(currentFarm));
+            FarmApplicationType farmAppType = dbProvider.GetFarmApplicationType(currentFarm);
+            List<string> filteredkeyvalues = null;
+
+            switch(farmAppType)
+            {
+                case FarmApplicationType.Broiler:
+                    {
+                        filteredkeyvalues = broilerFilteredKeyvalue;
+                        break;
+                    }
+                case FarmApplicationType.Breeder:
+                    {
+                        filteredkeyvalues = breederFilteredKeyvalue;
+                        break;
+                    }
+                case FarmApplicationType.AirClean:
+                    {
+                        filteredkeyvalues = airCleanFilteredKeyvalue;
+                        break;
+                    }
+                case FarmApplicationType.None:
+                default:
+                    filteredkeyvalues = broilerFilteredKeyvalue;
+                    break;
+            }
+
+            List<CategoryKeyvalueData> keyvalues = dbProvider.GetCategoryKeyValue(filteredkeyvalues, currentFarm);
+            List<BatchData> batches = dbProvider.GetAllBatchesByLocation(currentFarm);
+            IOrderedEnumerable<BatchData> currentbatch = batches.Where(x =>
+                    x.State.Equals("BatchAnimalsArrived")
+                || x.State.Equals("BatchPlanned")
+                || x.State.Equals("BatchStarted"))
+                .OrderBy(y => y.LocationId).OrderByDescending(z => z.AnimalArrival);
+            List<BatchData> prevbatch = GetBatchCat(batches, BatchMinDayNo);
+            List<BatchData> bps = GetBatchCat(batches, BatchMinDayNo);
+            List<LocationData> housedistlist = locationlist.Where(x => x.Type.ToLowerInvariant() == "house").ToList();
+            bps = RemoveFirstBatch(bps, housedistlist);
+            KeyInformationRepository repo = new KeyInformationRepository();
+            List<KeyInformationData> keyinformation = repo.LoadKeyInfo();
+
+            if (farmAppType == FarmApplicationType.AirClean)
+            {
+                List<CategoryReportBioData> biodatalist = GetBioReport(keyvalues, keyinformation);
+                if (biodatalist != null)
+                    dbProvider.AddOrUpdateCategoryBioReport(biodatalist);
+            }
+            else
+            {
+                List<CategoryReportData> reportdata = new List<CategoryReportData>();
+                if (currentbatch != null && currentbatch.Count() > 0)
+                {
+                    reportdata.AddRange(GetCategoryReport(keyinformation, currentbatch, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.currentbatch));
+                }
+                if (prevbatch != null && prevbatch.Count() > 0)
+                {
+                    reportdata.AddRange(GetCategoryReport(keyinformation, prevbatch, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.prevbatch));
+                }
+                if(bps != null && bps.Count() > 0)
+                {
+                    reportdata.AddRange(GetCategoryReport(keyinformation, bps, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.prev2ndbatch));
+                }
+                if (farmAppType == FarmApplicationType.Broiler)
+                    dbProvider.AddOrUpdateCategoryBroilerReport(reportdata);
+                else if (farmAppType == FarmApplicationType.Breeder)
+                    dbProvider.AddOrUpdateCategoryBreederReport(reportdata);
+            }
+            Log.Debug("ExecuteCacheReport: End.", 142, "ExecuteCacheReport");
+        }
+
+
+        private List<CategoryReportBioData> GetBioReport(List<CategoryKeyvalueData> keyvalues, List<KeyInformationData> keyinformation)
+        {
+            List<CategoryReportBioData> tt = new List<CategoryReportBioData>();
+            int[] reportyear = new int[3];
+            int[] numofweeks = new int[3];
+            reportyear[0] = DateTime.Now.Year;
+            reportyear[1] = DateTime.Now.Year - 1;
+            reportyear[2] = DateTime.Now.Year - 2;
+            for (int j = 0; j < 3; j++)
+            {
+                DateTime sd = new DateTime(reportyear[j], 1, 1, 0, 0, 0);
+                DateTime fd = new DateTime(reportyear[j], 12, 31, 23, 59, 59);
+                var keyef = keyvalues.Where(x => x.Category == "Bio").ToList();
+                string conductivity1 = string.Empty;
+                string conductivity2 = string.Empty;
+                        
+                List<CategoryKeyvalueData> kvlist = keyvalues.Where(x => x.Name == "Conductivity1" && x.Category == "Bio").ToList();
+                if (kvlist != null)
+                {
+                    conductivity1 = GetAllHouseKY(kvlist, keyinformation, KeyInformationData.WeekCalcType.Average, sd, fd);
+                }
+                List<CategoryKeyvalueData> kvlist2 = keyvalues.Where(x => x.Name == "Conductivity2" && x.Category == "Bio").ToList();
+                if (kvlist2 != null)
+                {
+                    conductivity2 = GetAllHouseKY(kvlist2, keyinformation, KeyInformationData.WeekCalcType.Average, sd, fd);
+                }
+
+                if (keyef.Count > 0 && numofweeks[j] > 0)
+                {
+                    CategoryReportBioData tG = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofweeks[j], conductivity1, conductivity2);
+                    tt.Add(tG);
+                }
+                else if (keyef.Count > 0 && numofweeks[j] <= 0 && numofweeks[0] > 0)
+                {
+                    CategoryReportBioData tU = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofweeks[0], conductivity1, conductivity2);
+                    tt.Add(tU);
+                }
+            }
+            return tt;
+        }
+        private List<CategoryReportData> GetCategoryReport(List<KeyInformationData> keyinformation, IEnumerable<BatchData> batchData, List<CategoryKeyvalueData> keyvalues, IEnumerable<LocationData> locations, List<string> filteredKeyvalues, FarmApplicationType appType, BatchType batchType)
+        {
+            List<CategoryReportData> reportdata = new List<CategoryReportData>();
+            List<BatchData> batches = new List<BatchData>();
+            if (batchType == BatchType.currentbatch)
+                batches = batchData.Where(x => locations.Any(y => y.Type.ToLowerInvariant() == "house" && y.LocationId == x.LocationId)).ToList();
+            else if (batchType == BatchType.prevbatch)
+            {
+                List<BatchData> prevb = batchData.Where(x => locations.Any(y => y.Type.ToLowerInvariant() == "house" && y.LocationId == x.LocationId) && x.DayNo >= BatchMinDayNo && x.State.Equals("BatchFinished")).OrderByDescending(z => z.FinishTime).ToList();
+                var latestBatches = prevb.GroupBy(x => x.LocationId).Select(g => new { LocationId = g.Key, FinishTime = g.Max(x => x.FinishTime) });
+                batches = prevb.SelectMany(x => latestBatches, (x, y) => new
+                {
+                    x,
+                    y
+                }).Where(b => b.x.LocationId == b.y.LocationId && b.x.FinishTime == b.y.FinishTime)
+                .Select(b => new BatchData()
+                {
+                    BatchId = b.x.BatchId,
+                    DayNo = b.x.DayNo,
+                    Name = b.x.Name,
+                    LocationId = b.x.LocationId,
+                    TimeStamp = b.x.TimeStamp,
+                    AnimalArrival = b.x.AnimalArrival,
+                    FinishTime = b.x.FinishTime,
+                    GenerationTime = b.x.GenerationTime,
+                    State = b.x.State
+                }).ToList();
+            }
+            else if (batchType == BatchType.prev2ndbatch)
+            {
+                List<BatchData> prevb = batchData.Where(x => locations.Any(y => y.Type.ToLowerInvariant() == "house" && y.LocationId == x.LocationId) && x.DayNo >= BatchMinDayNo && x.State.Equals("BatchFinished")).OrderByDescending(z => z.FinishTime).ToList();
+                var latestBatches = prevb.GroupBy(x => x.LocationId).Select(g => new { LocationId = g.Key, FinishTime = g.Max(x => x.FinishTime) });
+                batches = prevb.SelectMany(x => latestBatches, (x, y) => new
+                {
+                    x,
+                    y
+                }).Where(b => b.x.LocationId == b.y.LocationId && b.x.FinishTime == b.y.FinishTime)
+                .Select(b => new BatchData()
+                {
+                    BatchId = b.x.BatchId,
+                    DayNo = b.x.DayNo,
+                    Name = b.x.Name,
+                    LocationId = b.x.LocationId,
+                    TimeStamp = b.x.TimeStamp,
+                    AnimalArrival = b.x.AnimalArrival,
+                    FinishTime = b.x.FinishTime,
+                    GenerationTime = b.x.GenerationTime,
+                    State = b.x.State
+                }).ToList();
+            }
+            List<LocationData> hl = locations.Where(x => x.Type.ToLowerInvariant() == "house").ToList();
+            List<BatchData> bl = batchData.ToList();
+
+            if (appType == FarmApplicationType.Broiler)
+            {
+                string bAC = string.Empty;
+                string wAC = string.Empty;
+                string bAC2 = string.Empty;
+                string wAC2 = string.Empty;
+                string cAC = string.Empty;
+                string cAC2 = string.Empty;
+                string fpa = string.Empty;
+                string wpa = string.Empty;
+                string fpa2 = string.Empty;
+                string wpa2 = string.Empty;
+                string fcr = string.Empty;
+                string fcr2 = string.Empty;
+                string pef = string.Empty;
+                string pef2 = string.Empty;
+                int ivy = -1;
+
+                var key1 = keyvalues.Where(x => x.Name == "BirdsAliveAsHatched" && x.Category == "BroilerProdCategory");
+                var key2 = keyvalues.Where(x => x.Name == "BroilerGroupWeightAsHatched" && x.Category == "BroilerProdCategory");
+                var key3 = keyvalues.Where(x => x.Name == "WeightAsHatched" && x.Category == "BroilerReferenceCategory");
+
+                var key4 = keyvalues.Where(x => x.Name == "FeedPerAnimal" && x.Category == "BroilerProdCategory");
+                var key5 = keyvalues.Where(x => x.Name == "FeedPerBirdBtnAsHatched" && x.Category == "BroilerReferenceCategory");
+                var key6 = keyvalues.Where(x => x.Name == "WaterPerAnimal" && x.Category == "BroilerProdCategory");
+                var key7 = keyvalues.Where(x => x.Name == "WaterPerBirdBtnAsHatched" && x.Category == "BroilerReferenceCategory");
+                var key8 = keyvalues.Where(x => x.Name == "BroilerGroupFcr" && x.Category == "BroilerProdCategory");
+                var key9 = keyvalues.Where(x => x.Name == "FCRAsHatched" && x.Category == "BroilerReferenceCategory");
+                var key10 = keyvalues.Where(x => x.Name == "BroilerGroupPef" && x.Category == "BroilerProdCategory");
+                var key11 = keyvalues.Where(x => x.Name == "PEFAsHatched" && x.Category == "BroilerReferenceCategory");
+                var key12 = keyvalues.Where(x => x.Name == "BroilerGroupMortalityAsHatched");
+                var key13 = keyvalues.Where(x => x.Name == "MortalityAsHatched" && x.Category == "BroilerReferenceCategory");
+
+                if (key1 != null)
+                {
+                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivy);
+                }
+                if (key2 != null)
+                {
+                    bAC = GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    bAC2 = GetAllHouseKYonBatch_FL(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key3 != null)
+                {
+                    wAC = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    wAC2 = GetAllHouseKYonBatch_FL(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key4 != null)
+                {
+                    cAC = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                  
+                }
+                if (key5 != null)
+                {
+                    cAC2 = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key6 != null)
+                {
+                    fpa = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key7 != null)
+                {
+                    wpa = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key8 != null)
+                {
+                    fpa2 = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key9 != null)
+                {
+                    wpa2 = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key10 != null)
+                {
+                    fcr = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key11 != null)
+                {
+                    fcr2 = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if(key12 != null)
+                {
+                    pef = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key13 != null)
+                {
+                    pef2 = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+
+                CategoryReportData tr11 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), ivy, bAC, bAC2, cAC, fpa, fpa2, fcr, pef);
+                reportdata.Add(tr11);
+
+                CategoryReportData tr12 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), ivy, wAC, wAC2, cAC2, wpa, wpa2, fcr2, pef2);
+                reportdata.Add(tr12);
+            }
+            else if(appType == FarmApplicationType.Breeder)
+            {
+                string bAF = string.Empty;
+                string bAF2 = string.Empty;
+                string bAM = string.Empty;
+                string wAF = string.Empty;
+                string wAF2 = string.Empty;
+                string wAM = string.Empty;
+                string wAM2 = string.Empty;
+                string cAF = string.Empty;
+                string cAM = string.Empty;
+                string cAF2 = string.Empty;
+                string cAM2 = string.Empty;
+                string fpaF = string.Empty;
+                string fpaM = string.Empty;
+                string fpaF2 = string.Empty;
+                string wpaF = string.Empty;
+                string wpaM = string.Empty;
+                string wpaF2 = string.Empty;
+                string wpaM2 = string.Empty;
+                int ivyF = -1;
+                int ivyM = -1;
+                var key1 = keyvalues.Where(x => x.Name == "BirdsAliveFemale" && x.Category == "BreederProdCategory");
+                var key2 = keyvalues.Where(x => x.Name == "BirdsAliveMale" && x.Category == "BreederProdCategory");
+                var key3 = keyvalues.Where(x => x.Name == "HenHousedPerDay" && x.Category == "BreederProdCategory");
+                var key4 = keyvalues.Where(x => x.Name == "HenHousedPerWeek" && x.Category == "BreederProdCategory");
+                var key5 = keyvalues.Where(x => x.Name == "EggsPerBirdPerWeek" && x.Category == "BreederProdCategory");
+                var key6 = keyvalues.Where(x => x.Name == "BreederGroupWeightFemale" && x.Category == "BreederProdCategory");
+                var key7 = keyvalues.Where(x => x.Name == "BreederGroupWeightMale" && x.Category == "BreederProdCategory");
+                var key8 = keyvalues.Where(x => x.Name == "FeedPerAnimalFemale" && x.Category == "BreederProdCategory");
+                var key9 = keyvalues.Where(x => x.Name == "FeedPerAnimalMale" && x.Category == "BreederProdCategory");
+                var key10 = keyvalues.Where(x => x.Name == "BreederGroupMortalityFemale" && x.Category == "BreederProdCategory");
+                var key11 = keyvalues.Where(x => x.Name == "BreederGroupMortalityMale" && x.Category == "BreederProdCategory");
+                var key12 = keyvalues.Where(x => x.Name == "HenDayPerDayFemale" && x.Category == "BreederReferenceCategory");
+                var key13 = keyvalues.Where(x => x.Name == "HenDayPerWeekFemale" && x.Category == "BreederReferenceCategory");
+                var key14 = keyvalues.Where(x => x.Name == "EggsPerBirdPerWeekFemale" && x.Category == "BreederReferenceCategory");
+                var key15 = keyvalues.Where(x => x.Name == "WeightFemale" && x.Category == "BreederReferenceCategory");
+                var key16 = keyvalues.Where(x => x.Name == "WeightMale" && x.Category == "BreederReferenceCategory");
+                var key17 = keyvalues.Where(x => x.Name == "FeedPerBirdPerDayFemale" && x.Category == "BreederReferenceCategory");
+                var key18 = keyvalues.Where(x => x.Name == "FeedPerBirdPerDayMale" && x.Category == "BreederReferenceCategory");
+                var key19 = keyvalues.Where(x => x.Name == "MortalityFemale" && x.Category == "BreederReferenceCategory");
+                var key20 = keyvalues.Where(x => x.Name == "MortalityMale" && x.Category == "BreederReferenceCategory");
+
+                if (key1 != null)
+                {
+                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivyF);
+                }
+                if (key2 != null)
+                {
+                    Int32.TryParse(GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivyM);
+                }
+                if (key3 != null)
+                {
+                    bAF = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key12 != null)
+                {
+                    bAF2 = GetAllHouseKYonBatch_FL(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key4 != null)
+                {
+                    cAF = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key13 != null)
+                {
+                    cAF2 = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key5 != null)
+                {
+                    wAF = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                   
+                }
+                if (key14 != null)
+                {
+                    wAF2 = GetAllHouseKYonBatch(key14, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key6 != null)
+                {
+                    bAM = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key15 != null)
+                {
+                    wAM = GetAllHouseKYonBatch(key15, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key7 != null)
+                {
+                    wAM2 = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key16 != null)
+                {
+                    cAM = GetAllHouseKYonBatch(key16, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key8 != null)
+                {
+                    cAM2 = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key17 != null)
+                {
+                    fpaF = GetAllHouseKYonBatch(key17, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key9 != null)
+                {
+                    fpaF2 = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key18 != null)
+                {
+                    fpaM = GetAllHouseKYonBatch(key18, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key10 != null)
+                {
+                    wpaF = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key19 != null)
+                {
+                    wpaF2 = GetAllHouseKYonBatch(key19, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key11 != null)
+                {
+                    wpaM = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+                if (key20 != null)
+                {
+                    wpaM2 = GetAllHouseKYonBatch(key20, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                }
+
+                CategoryReportData tr13 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no,
+                    bl[0].TimeStamp.Date, bl[0].Name,
+                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(bl),
+                    ivyF, ivyM, bAF, cAF, wAF, bAM, wAM2,
+                    cAM2, fpaF2, wpaF, wpaM);
+                reportdata.Add(tr13);
+
+                CategoryReportData tr14 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes,
+                    bl[0].TimeStamp.Date, bl[0].Name,
+                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(bl),
+                    ivyF, ivyM, bAF2, cAF2, wAF2, wAM, cAM,
+                    fpaF, fpaM, wpaF2, wpaM2);
+                reportdata.Add(tr14);
+            }
+            return reportdata;
+        }
+        private string GetAllHouseKY(List<CategoryKeyvalueData> kyl, List<KeyInformationData> keyinformation,
+            KeyInformationData.WeekCalcType ct, DateTime starttime, DateTime endtime)
+        {
+            if (kyl == null)
+                return string.Empty;
+            List<CategoryKeyvalueData> kyls = new List<CategoryKeyvalueData>();
+            DateTime ed = endtime;
+            DateTime sd = starttime;
+            DateTime fd = ed.Date;
+            List<CategoryKeyvalueData> kls = kyl.Where(r => r.KvTimeStamp.Date >= sd.Date && r.KvTimeStamp.Date <= fd.Date)
+                .OrderBy(r => r.KvTimeStamp).ToList();
+            CategoryKeyvalueData valid = null;
+            DateTime lastdate = ed;
+            while (lastdate.Date >= sd.Date)
+            {
+                valid = kls.Where(s => s.KvTimeStamp.Date == lastdate.Date)
+                    .OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
+                double value = 0;
+                if (valid != null)
+                {
+                    NumberFormatInfo provider = new NumberFormatInfo();
+                    provider.NumberDecimalSeparator = ".";
+                    if (Double.TryParse(valid.Value, NumberStyles.AllowDecimalPoint, provider, out value))
+                    {
+                        if (value > 0)
+                            break;
+                    }
+                }
+                valid = null;
+                lastdate -= new TimeSpan(1, 0, 0, 0);
+            }
+            if (valid != null)
+                kyls.Add(valid);
+            if (kyls.Count > 0)
+            {
+                double num = 0;
+                for (int x = 0; x < kyls.Count; x++)
+                {
+                    double result = 0;
+                    NumberFormatInfo provider = new NumberFormatInfo();
+                    provider.NumberDecimalSeparator = ".";
+                    if (Double.TryParse(kyls[x].Value, NumberStyles.AllowDecimalPoint, provider, out result))
+                        num += result;
+                }
+                int numberdisplay = 0;
+                KeyInformationData ki = null;
+                ki = KeyInformationData.SearchKeyInformation(kyls[0].Name, kyls[0].Category, keyinformation);
+                if (ki != null)
+                    numberdisplay = KeyInformationData.SearchPrecByUnit(ki, kyls[0].Units);
+                else
+                    numberdisplay = MiscHelper.GetNumDecimal(kyls[0].Value);
+                string numberdec = string.Format("F{0}", numberdisplay);
+                if (ct == KeyInformationData.WeekCalcType.Accumulate)
+                    return string.Format("{0} {1}", num.ToString(numberdec), kyls[0].Units);
+                else
+                {
+                    num /= kyls.Count;
+                    return string.Format("{0} {1}", num.ToString(numberdec), kyls[0].Units);
+                }
+            }
+            else
+                return string.Empty;
+        }
+        private int GetAverageLastDay(List<BatchData> housebatch)
+        {
+            int sum = 0;
+            int housecount = 0;
+            if (housebatch.Count > 0)
+            {
+                foreach (BatchData batch in housebatch)
+                {
+                    if (batch.DayNo >= 0)
+                    {
+                        sum += batch.DayNo;
+                        housecount++;
+                    }
+                }
+                if (housecount > 0)
+                    sum /= housecount;
+                else
+                    sum = -1;
+            }
+            return sum;
+        }
+        private string GetAllHouseKYonBatch(IEnumerable<CategoryKeyvalueData> keyvalues, IEnumerable<BatchData> batchlist, List<KeyInformationData> keyinformation, KeyInformationData.WeekCalcType ct)
+        {
+            if (batchlist == null)
+                return string.Empty;
+            List<CategoryKeyvalueData> kls = new List<CategoryKeyvalueData>();
+            if (batchlist.Count() <= 0 || keyvalues == null)
+                return string.Empty;
+            using (IEnumerator<BatchData> bt = batchlist.GetEnumerator())
+            {
+                while (bt.MoveNext())
+                {
+                    var datetimestart = bt.Current.FinishTime.DateTime;
+                    var daynostart = bt.Current.DayNo;
+                    if (datetimestart <= System.DateTime.MinValue)
+                    {
+                        datetimestart = bt.Current.TimeStamp;
+                        if (datetimestart <= System.DateTime.MinValue)
+                            datetimestart = System.DateTime.Now.Date;
+                    }
+                    DateTime sd = datetimestart.Date - new TimeSpan(daynostart + 1, 0, 0, 0);
+                    DateTime ed = datetimestart.Date + new TimeSpan(23, 59, 59);
+                    List<CategoryKeyvalueData> kyl = keyvalues.Where(r => r.KvTimeStamp >= sd && r.KvTimeStamp <= ed
+                        && r.LocationId.Contains(bt.Current.LocationId))
+                        .OrderBy(r => r.KvTimeStamp).ToList();
+                    CategoryKeyvalueData valid = null;
+                    DateTime lastdate = datetimestart;
+                    while (lastdate.Date >= sd.Date)
+                    {
+                        valid = kyl.Where(s => s.KvTimeStamp.Date == lastdate.Date)
+                            .OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
+                        double value = 0;
+                        if (valid != null)
+                        {
+                            NumberFormatInfo provider = new NumberFormatInfo();
+                            provider.NumberDecimalSeparator = ".";
+                            if (Double.TryParse(valid.Value, NumberStyles.AllowDecimalPoint, provider, out value))
+                            {
+                                if (value > 0)
+                                    break;
+                            }
+                        }
+                        valid = null;
+                        lastdate -= new TimeSpan(1, 0, 0, 0);
+                    }
+
+                    if (valid != null)
+                    {
+                        kls.Add(valid);
+                    }
+                }
+            }
+            if (kls.Count > 0)
+            {
+                double num = 0;
+
+                for (int x = 0; x < kls.Count; x++)
+                {
+                    double result = 0;
+                    NumberFormatInfo provider = new NumberFormatInfo();
+                    provider.NumberDecimalSeparator = ".";
+                    if (Double.TryParse(kls[x].Value, NumberStyles.AllowDecimalPoint, provider, out result))
+                        num += result;
+                }
+                int numberdisplay = 0;
+                KeyInformationData ki = null;
+                ki = KeyInformationData.SearchKeyInformation(kls[0].Name, kls[0].Category, keyinformation);
+                if (ki != null)
+                    numberdisplay = KeyInformationData.SearchPrecByUnit(ki, kls[0].Units);
+                else
+                    numberdisplay = MiscHelper.GetNumDecimal(kls[0].Value);
+                string numberdec = string.Format("F{0}", numberdisplay);
+                if (ct == KeyInformationData.WeekCalcType.Accumulate)
+                    return string.Format("{0} {1}", num.ToString(numberdec), kls[0].Units);
+                else
+                {
+                    num /= kls.Count;
+                    return string.Format("{0} {1}", num.ToString(numberdec), kls[0].Units);
+                }
+            }
+            else
+                return string.Empty;
+        }
+        private string GetAllHouseKYonBatch_FL(IEnumerable<CategoryKeyvalueData> keyvalues, IEnumerable<BatchData> batchlist, List<KeyInformationData> keyinformation, KeyInformationData.WeekCalcType ct)
+        {
+            if (batchlist == null)
+                return string.Empty;
+            List<string> fll = new List<string>();
+            if (batchlist.Count() <= 0 || keyvalues == null)
+                return string.Empty;
+            string units = string.Empty;
+            string name = string.Empty;
+            string category = string.Empty;
+            using (IEnumerator<BatchData> bt = batchlist.GetEnumerator())
+            {
+                while (bt.MoveNext())
+                {
+                    var datetimestart = bt.Current.FinishTime.DateTime;
+                    var daynostart = bt.Current.DayNo;
+                    if (datetimestart <= System.DateTime.MinValue)
+                    {
+                        datetimestart = bt.Current.TimeStamp;
+                        if (datetimestart <= System.DateTime.MinValue)
+                            datetimestart = System.DateTime.Now.Date;
+                    }
+                    DateTime sd = datetimestart.Date - new TimeSpan(daynostart + 1, 0, 0, 0);
+                    DateTime ed = datetimestart.Date + new TimeSpan(23, 59, 59);
+                    List<CategoryKeyvalueData> kyl = keyvalues.Where(r => r.KvTimeStamp.Date >= sd.Date
+                        && r.KvTimeStamp.Date <= ed.Date && r.LocationId.Contains(bt.Current.LocationId))
+                        .OrderBy(r => r.KvTimeStamp).ToList();
+                    if (kyl != null && kyl.Count > 0)
+                    {
+                        units = kyl[0].Units;
+                        name = kyl[0].Name;
+                        category = kyl[0].Category;
+                        string fy = GetHouseKY_FL(kyl, keyinformation, sd, ed, KeyInformationData.FLCalcType.Average);
+                        if (!string.IsNullOrEmpty(fy))
+                            fll.Add(fy);
+                    }
+
+                }
+            }
+            char[] separator = { ' ' };
+            double num = 0;
+            string fvalue = string.Empty;
+            if (fll.Count > 0)
+            {
+                foreach (string fitem in fll)
+                {
+                    string[] fnitems = fitem.Split(separator);
+                    double result = 0;
+                    if (fnitems.Length >= 1)
+                    {
+                        NumberFormatInfo provider = new NumberFormatInfo();
+                        provider.NumberDecimalSeparator = ".";
+                        if (Double.TryParse(fnitems[0], NumberStyles.AllowDecimalPoint, provider, out result))
+                        {
+                            num += result;
+                            fvalue = fnitems[0];
+                        }
+                    }
+                }
+
+                int numberdisplay = 0;
+                KeyInformationData ki = null;
+                ki = KeyInformationData.SearchKeyInformation(name, category, keyinformation);
+                if (ki != null)
+                    numberdisplay = KeyInformationData.SearchPrecByUnit(ki, units);
+                else
+                    numberdisplay = MiscHelper.GetNumDecimal(fvalue);
+                string numberdec = string.Format("F{0}", numberdisplay);
+                if (ct == KeyInformationData.WeekCalcType.Accumulate)
+                    return string.Format("{0} {1}", num.ToString(numberdec), units);
+                else
+                {
+                    num /= fll.Count;
+
+                    return string.Format("{0} {1}", num.ToString(numberdec), units);
+                }
+            }
+            else
+                return string.Empty;
+        }
+        private string GetHouseKY_FL(List<CategoryKeyvalueData> kyl, List<KeyInformationData> keyinformation, DateTime sd, DateTime fd, KeyInformationData.FLCalcType fct)
+        {
+            if (kyl == null)
+                return string.Empty;
+            List<CategoryKeyvalueData> kls = kyl.Where(r => r.KvTimeStamp.Date >= sd.Date && r.KvTimeStamp.Date <= fd.Date).OrderBy(r => r.KvTimeStamp).ToList();
+            CategoryKeyvalueData lastvalid = null;
+            CategoryKeyvalueData firstvalid = null;
+            DateTime lastdate = fd;
+            DateTime firstdate = sd;
+            while (lastdate.Date >= sd.Date)
+            {
+                lastvalid = kls.Where(s => s.KvTimeStamp.Date == lastdate.Date).OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
+                // Skip invalid number
+                double skipinginvalid = 0;
+                if (lastvalid != null)
+                {
+                    NumberFormatInfo provider = new NumberFormatInfo();
+                    provider.NumberDecimalSeparator = ".";
+                    if (Double.TryParse(lastvalid.Value, NumberStyles.AllowDecimalPoint, provider, out skipinginvalid))
+                    {
+                        if (!Double.IsNaN(skipinginvalid) && skipinginvalid > 0)
+                            break;
+                    }
+                }
+                lastvalid = null;
+                lastdate -= new TimeSpan(1, 0, 0, 0);
+            }
+
+            while (firstdate.Date <= fd.Date)
+            {
+                firstvalid = kls.Where(s => s.TimeStamp.Date == firstdate.Date).OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
+                // Skip invalid number
+                double skipinginvalid = 0;
+                if (firstvalid != null)
+                {
+                    NumberFormatInfo provider = new NumberFormatInfo();
+                    provider.NumberDecimalSeparator = ".";
+                    if (Double.TryParse(firstvalid.Value, NumberStyles.AllowDecimalPoint, provider, out skipinginvalid))
+                    {
+                        if (!Double.IsNaN(skipinginvalid))
+                            break;
+                    }
+                }
+                firstvalid = null;
+                firstdate += new TimeSpan(1, 0, 0, 0);
+            }
+            if (lastvalid != null && firstvalid != null)
+            {
+                double firstnumeric = 0;
+                double lastnumeric = 0;
+                int precision = 0;
+                NumberFormatInfo provider = new NumberFormatInfo();
+                provider.NumberDecimalSeparator = ".";
+                if (Double.TryParse(lastvalid.Value, NumberStyles.AllowDecimalPoint, provider, out lastnumeric))
+                {
+                    if (Double.TryParse(firstvalid.Value, NumberStyles.AllowDecimalPoint, provider, out firstnumeric))
+                    {
+                        TimeSpan ts = lastvalid.TimeStamp - firstvalid.TimeStamp;
+                        double fitout = 0;
+                        if (fct == KeyInformationData.FLCalcType.Difference)
+                            fitout = lastnumeric - firstnumeric;
+                        else if (fct == KeyInformationData.FLCalcType.AbsoluteDifference)
+                            fitout = Math.Abs(lastnumeric - firstnumeric);
+                        else if (fct == KeyInformationData.FLCalcType.Percentage)
+                        {
+                            if (Math.Abs(firstnumeric) < 0.00001)
+                                return string.Empty;
+                            fitout = lastnumeric / firstnumeric;
+                        }
+                        else
+                            fitout = (lastnumeric - firstnumeric) / (ts.Days + 1);
+
+                        KeyInformationData ki = null;
+                        ki = KeyInformationData.SearchKeyInformation(lastvalid.Name, lastvalid.Category, keyinformation);
+                        if (ki != null)
+                            precision = KeyInformationData.SearchPrecByUnit(ki, lastvalid.Units);
+                        else
+                            precision = MiscHelper.GetNumDecimal(lastvalid.Value);
+                        string numberdec = string.Format("F{0}", precision);
+                        string result = string.Empty;
+                        if (fct == KeyInformationData.FLCalcType.Percentage)
+                        {
+                            numberdec = string.Format("F{0}", 2);
+                            result = string.Format("{0}", fitout.ToString(numberdec));
+                        }
+                        else
+                            result = string.Format("{0} {1}", fitout.ToString(numberdec), lastvalid.Units);
+                        return result;
+                    }
+                }
+            }
+            return string.Empty;
+        }
+        // Get Batch Data to use
+        private List<BatchData> GetBatchCat(List<BatchData> bl, int btminday)
+        {
+            List<BatchData> btl = new List<BatchData>();
+
+            btl = bl.Where(r => r.DayNo >= btminday && r.State.Equals("BatchFinished")).OrderBy(r => r.LocationId)
+                    .ThenByDescending(r => r.FinishTime).ToList();
+            if (btl == null || btl.Count <= 0)
+            {
+                btl = bl.Where(r => r.State.Equals("BatchFinished")).OrderBy(r => r.LocationId)
+                    .ThenByDescending(r => r.FinishTime).ToList();
+                if (btl == null || btl.Count <= 0)
+                {
+                    // Only use BatchAnimalArrived
+                    btl = bl.Where(r => r.State.Equals("BatchAnimalsArrived")).OrderBy(r => r.LocationId)
+                    .ThenByDescending(r => r.AnimalArrival).ToList();
+                    if (btl == null || btl.Count <= 0)
+                    {
+                        btl = bl.Where(r => r.State.Equals("BatchPlanned")).OrderBy(r => r.LocationId)
+                    .ThenByDescending(r => r.AnimalArrival).ToList();
+                        if (btl == null || btl.Count <= 0)
+                        {
+                            btl = bl.Where(r => r.State.Equals("BatchStarted")).OrderBy(r => r.LocationId)
+                    .ThenByDescending(r => r.AnimalArrival).ToList();
+                        }
+                    }
+                }
+            }
+            return btl;
+        }
+        private List<BatchData> RemoveFirstBatch(List<BatchData> bl, List<LocationData> hl)
+        {
+            List<BatchData> bls = new List<BatchData>();
+            bls = bl;
+            for (int i = 0; i < hl.Count; i++)
+            {
+                for (int x = 0; x < bls.Count; x++)
+                {
+                    if (bls[x].LocationId == hl[i].LocationId)
+                    {
+                        bls.RemoveAt(x);
+                        break;
+                    }
+                }
+            }
+            return bls;
+        }
+    }
+}

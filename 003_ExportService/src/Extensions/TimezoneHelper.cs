@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+
+namespace ExportService.Extensions
+{
+    public static class TimezoneHelper
+    {
+        public static DateTimeOffset ConvertDateTimeOffsetToSpecificTZ(DateTimeOffset localTime, string timezoneId)
+        {
+            return new DateTimeOffset(localTime.Ticks, GetTimeZonInfo(timezoneId).GetUtcOffset(localTime));
+
+        }
+
+        private static TimeZoneInfo GetTimeZonInfo(string timezoneId)
+        {
+            TimeZoneInfo tz = TimeZoneInfo.Local;
+
+            if (string.IsNullOrWhiteSpace(timezoneId) == false)
+            {
+                try
+                {
+                    tz = TimeZoneInfo.FindSystemTimeZoneById(timezoneId);
+                }
+                catch (TimeZoneNotFoundException)
+                {
+                    var specTz = TimeZoneInfo.GetSystemTimeZones().Where(item => item.DisplayName.Contains(timezoneId)).FirstOrDefault();
+
+                    if (specTz != null)
+                        tz = specTz;
+                }
+                catch
+                {
+                }
+            }
+
+            return tz;
+        }
+
+
+        public static void GetTime(string timezoneId, TimeSpan localTime, out int hour, out int minute, out int dayOffset)
+        {
+            TimeZoneInfo tzLocal = TimeZoneInfo.Local;
+            TimeZoneInfo tzFarm = TimeZoneInfo.Local;
+
+            if (string.IsNullOrWhiteSpace(timezoneId) == false)
+            {
+                try
+                {
+                    tzFarm = TimeZoneInfo.FindSystemTimeZoneById(timezoneId);
+                }
+                catch
+                {
+                }
+            }
+
+            dayOffset = 0;
+            DateTime dt = DateTime.UtcNow;
+
+            TimeSpan localUtc = tzFarm.GetUtcOffset(dt);
+            TimeSpan localize = tzLocal.GetUtcOffset(dt);
+
+            int h = localTime.Hours - localUtc.Hours + localize.Hours;
+            int m = localTime.Minutes - localUtc.Minutes + localize.Minutes;
+
+            if (m >= 60)
+            {
+                m -= 60;
+                h++;
+            }
+            else if (m < 0)
+            {
+                m += 60;
+                h--;
+            }
+
+            if (h >= 24)
+            {
+                dayOffset += 1;
+                h -= 24;
+            }
+            else if (h < 0)
+            {
+                dayOffset -= 1;
+                h += 24;
+            }
+
+            hour = h;
+            minute = m;
+        }
+
+        public static void GetTimeUtc(string timezoneId, System.TimeSpan localTime, out int hour, out int minute, out int dayOffset)
+        {
+            TimeZoneInfo tzLocal = TimeZoneInfo.Local;
+
+            if (string.IsNullOrWhiteSpace(timezoneId) == false)
+            {
+                try
+                {
+                    tzLocal = System.TimeZoneInfo.FindSystemTimeZoneById(timezoneId);
+                }
+                catch
+                {
+                }
+            }
+
+            dayOffset = 0;
+            DateTime dt = DateTime.UtcNow;
+
+            TimeSpan localUtc = tzLocal.GetUtcOffset(dt);
+            int h = localTime.Hours - localUtc.Hours;
+            int m = localTime.Minutes - localUtc.Minutes;
+
+            if (m >= 60)
+            {
+                m -= 60;
+                h++;
+            }
+            else if (m < 0)
+            {
+                m += 60;
+                h--;
+            }
+
+            if (h >= 24)
+            {
+                dayOffset += 1;
+                h -= 24;
+            }
+            else if (h < 0)
+            {
+                dayOffset -= 1;
+                h += 24;
+            }
+
+            hour = h;
+            minute = m;
+        }
+
+        public static void GetTimeUtc(System.TimeSpan localTime, out int hour, out int minute, out int dayOffset)
+        {
+            TimeZoneInfo tzLocal = TimeZoneInfo.Local;
+
+            dayOffset = 0;
+
+            int h = localTime.Hours - tzLocal.BaseUtcOffset.Hours;
+            int m = localTime.Minutes - tzLocal.BaseUtcOffset.Minutes;
+
+            if (m >= 60)
+            {
+                m -= 60;
+                h++;
+            }
+            else if (m < 0)
+            {
+                m += 60;
+                h--;
+            }
+
+            if (h >= 24)
+            {
+                dayOffset += 1;
+                h -= 24;
+            }
+            else if (h < 0)
+            {
+                dayOffset -= 1;
+                h += 24;
+            }
+
+            hour = h;
+            minute = m;
+        }
+
+    }
+}

@@ -1,0 +1,31 @@
+namespace ExportService.Model
+{
+    public enum ErrorCode
+    {
+        InvalidSetting,
+
+        ConnectionFailed,
+        HostnameNull,
+        UsernameNull,
+        PasswordNull,
+
+        InvalidDestinationPath,
+
+        InsertFailed,
+        UpdateFailed,
+        QueryFailed,
+
+        OK,
+
+        Others
+    }
+
+    public enum FarmApplicationType
+    {
+        Broiler,
+        Breeder,
+        AirClean,
+
+        None
+    }
+}
