@@ -71,18 +71,33 @@ namespace WebAccessStub
                 answer = ex.Message;
             }
             var body = Encoding.UTF8.GetBytes(ctx.Request.HttpMethod == "HEAD" ? string.Empty : answer?.ToString() ?? string.Empty);
-            res.StatusCode = status;
-            res.ContentType = answer is JToken ? "application/json; charset=utf-8" : "text/plain; charset=utf-8";
-            res.ContentLength64 = body.Length;
-            res.OutputStream.Write(body, 0, body.Length);
-            res.Close();
+            try
+            {
+                res.StatusCode = status;
+                res.ContentType = answer is JToken ? "application/json; charset=utf-8" : "text/plain; charset=utf-8";
+                res.ContentLength64 = body.Length;
+                res.OutputStream.Write(body, 0, body.Length);
+                res.Close();
+            }
+            catch (Exception ex) when (ex is HttpListenerException || ex is IOException || ex is ObjectDisposedException)
+            {
+                // the client went away
+            }
         }
 
         static bool Authorized(string header)
         {
             if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
                 return false;
-            var pair = Encoding.ASCII.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2);
+            string[] pair;
+            try
+            {
+                pair = Encoding.ASCII.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2);
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
             return pair.Length == 2 && farm["users"].Any(u => (string)u["name"] == pair[0] && ((string)u["password"] ?? string.Empty) == pair[1]);
         }
 

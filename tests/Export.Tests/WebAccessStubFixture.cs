@@ -45,7 +45,6 @@ namespace Export.Tests
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
-                    RedirectStandardError = true,
                 });
                 var line = process.StandardOutput.ReadLineAsync();
                 if (line.Wait(TimeSpan.FromSeconds(30)) && line.Result != null && line.Result.Contains("listening"))
