@@ -36,7 +36,7 @@ namespace Export.DataAccess
       try
       {
         DBSetting sett;
-        var result = App.ExportSvcClient.GetServerSettings(out sett, DBServerType.MySQL.ToString());
+        var result = App.ExportSvcClient.GetServerSettings(out sett, DBServerType.MySql.ToString());
         if (result)
         {
           this.Hostname = sett.Hostname;
@@ -67,14 +67,14 @@ namespace Export.DataAccess
       {
         var dbsetting = new ExportService.Contract.DBSetting
         {
-          DatabaseType = DBServerType.MySQL,
+          DatabaseType = DBServerType.MySql,
           Hostname = this.Hostname,
           Port = this.Port.ToString(),
           Username = this.Username,
           Password = this.Password
         };
         // The boolean result is ignored; only exceptions reach the log.
-        App.ExportSvcClient.SaveServerSettings(DBServerType.MySQL.ToString(), dbsetting);
+        App.ExportSvcClient.SaveServerSettings(DBServerType.MySql.ToString(), dbsetting);
       }
       catch (Exception ex)
       {

@@ -36,7 +36,7 @@ namespace Export.DataAccess
       try
       {
         DBSetting sett;
-        var result = App.ExportSvcClient.GetServerSettings(out sett, DBServerType.SQLServer.ToString());
+        var result = App.ExportSvcClient.GetServerSettings(out sett, DBServerType.SqlServer.ToString());
         if (result)
         {
           this.Server = sett.Hostname;
@@ -60,14 +60,14 @@ namespace Export.DataAccess
       {
         var dbsetting = new ExportService.Contract.DBSetting
         {
-          DatabaseType = DBServerType.SQLServer,
+          DatabaseType = DBServerType.SqlServer,
           Hostname = this.Server,
           Username = this.Username,
           Password = this.Password
         };
         // Port is left unset in the DBSetting. The boolean result is ignored; only exceptions are
         // logged.
-        App.ExportSvcClient.SaveServerSettings(DBServerType.SQLServer.ToString(), dbsetting);
+        App.ExportSvcClient.SaveServerSettings(DBServerType.SqlServer.ToString(), dbsetting);
       }
       catch (Exception ex)
       {

@@ -1,7 +1,5 @@
 namespace Export.ExportSvc {
-    [System.Diagnostics.DebuggerStepThrough()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public class ExportV3ServicesClient : System.ServiceModel.ClientBase<IExportV3Services>, IExportV3Services {
+    public partial class ExportV3ServicesClient : System.ServiceModel.ClientBase<IExportV3Services>, IExportV3Services {
         
         private System.ServiceModel.ClientBase<IExportV3Services>.BeginOperationDelegate onBeginAddConfigDelegate;
 

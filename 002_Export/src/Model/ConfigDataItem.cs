@@ -20,7 +20,7 @@ namespace Export.Model
         {
             ID = config.Id;
 
-            IsScheduled = config.SchedulerType != ExportService.Contract.ScheduleType.RunOnce;
+            IsScheduled = config.SchedulerType != ExportService.Contract.ScheduleType.None;
             Enabled = config.Enabled;
 
             ConfigName = config.Name;
@@ -52,7 +52,7 @@ namespace Export.Model
             }
 
             // Compared by numeric value. A status equal to NotProcessed shows as empty.
-            StatusofLastRun = (int)config.StatusOfLastRun == (int)OperationStatusType.NotProcessed ? string.Empty : config.StatusOfLastRun.ToString();
+            StatusofLastRun = (int)config.StatusOfLastRun == (int)ExecuteStatus.NotRunYet ? string.Empty : config.StatusOfLastRun.ToString();
 
             if (IsScheduled)
             {
@@ -70,7 +70,7 @@ namespace Export.Model
 
             // CSV targets list the destination path. Database targets list the database name
             // instead.
-            if (config.RecordType == (DestinationType.Csv))
+            if (config.RecordType == (DestinationType.CSV))
             {
                 interDbName = $"{Properties.Strings.MainWindow_Field_Name}: {ConfigName}\n{Properties.Strings.MainWindow_Field_WebAccess}: {AccessName}\n{Properties.Strings.MainWindow_Field_WebAccessUrl}: {WAURL}";
 
@@ -85,7 +85,7 @@ namespace Export.Model
             {
                 string executionSchedule = string.Empty;
 
-                if (config.SchedulerType == ExportService.Contract.ScheduleType.RunDaily)
+                if (config.SchedulerType == ExportService.Contract.ScheduleType.Daily)
                 {
                     // Run Daily
                     executionSchedule = string.Format(Properties.Strings.SummaryPageViewModel_ScheduleDescEveryDay, config.SchedulerStartTime.Hours, config.SchedulerStartTime.Minutes);

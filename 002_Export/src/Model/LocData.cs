@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 
 namespace Export.Model
 {
-    public delegate void OnUserChecked(LocDataDX user);
     /// <summary>
     /// Location tree node with a three-state check box, where null means partly checked.
     /// </summary>

@@ -208,11 +208,11 @@ namespace Export.ViewModel
   
             get
             {            
-               return this.Config.CsvFileOutputOption == CsvOutputOption.AppendExisting;
+               return this.Config.CsvFileOutputOption == CsvOutputOption.Append;
             }
             set
             {
-               this.Config.CsvFileOutputOption = value ? CsvOutputOption.AppendExisting : CsvOutputOption.NewFile;
+               this.Config.CsvFileOutputOption = value ? CsvOutputOption.Append : CsvOutputOption.CreateNew;
                this.OnPropertyChanged("IsAppendToFile");
             }
          
@@ -227,11 +227,11 @@ namespace Export.ViewModel
          
             get
             {
-               return this.Config.CsvFileOutputOption == CsvOutputOption.NewFile;
+               return this.Config.CsvFileOutputOption == CsvOutputOption.CreateNew;
             }
             set
             {
-               this.Config.CsvFileOutputOption = value ? CsvOutputOption.NewFile : CsvOutputOption.AppendExisting;
+               this.Config.CsvFileOutputOption = value ? CsvOutputOption.CreateNew : CsvOutputOption.Append;
                this.OnPropertyChanged("IsNewToFile");
             }
          
@@ -281,7 +281,7 @@ namespace Export.ViewModel
                      case DestinationType.CSV:
                         value = Export.Properties.Strings.CSV;
                         break;
-                     case DestinationType.MSSQL:
+                     case DestinationType.SQLServer:
                         value = Export.Properties.Strings.SQLServer;
                         break;
                      case DestinationType.MySQL:
@@ -328,7 +328,7 @@ namespace Export.ViewModel
             }
             else if (value == Properties.Strings.SQLServer)
             {
-               this.OutputType = DestinationType.MSSQL;
+               this.OutputType = DestinationType.SQLServer;
             }
 
             this.OnPropertyChanged("Report");
@@ -499,7 +499,7 @@ namespace Export.ViewModel
       private string ValidateConfigName()
       {
          string message = null;
-         if (this.operationType == WizardEditType.WET_NEW)
+         if (this.operationType == WizardEditType.WET_ADD)
          {
             if (configRepository.ContainsConfig(this.ConfigName))
             {
@@ -523,7 +523,7 @@ namespace Export.ViewModel
       private string ValidateDatabaseName()
       {
          string message = null;
-         if ((this.OutputType != DestinationType.CSV) && (this.operationType == WizardEditType.WET_NEW))
+         if ((this.OutputType != DestinationType.CSV) && (this.operationType == WizardEditType.WET_ADD))
          {
             if (!TestValidDatabaseName())
             {
@@ -559,7 +559,7 @@ namespace Export.ViewModel
                ShowWaitIndicator = false;
             }
          }
-         else if (this.OutputType == DestinationType.MSSQL)
+         else if (this.OutputType == DestinationType.SQLServer)
          {
             try
             {

@@ -608,9 +608,9 @@ namespace Export.ViewModel
             if (preselected == null || preselected.Count == 0 || selser.Count == 0)
             {
                 Func<KeyInfo, bool> selectKeyvalues = x2 => { return true; };
-                if (operationType == WizardEditType.NEW)
+                if (operationType == WizardEditType.WET_ADD)
                 {
-                    if (config.RecordType == DestinationType.Query)
+                    if (config.RecordType.ToString() == "Query")
                     {
                         selectKeyvalues = x2 => { return (x2.Name == "DayNumber" && x2.Category == "LocationCategory") || (x2.Name == "HouseStatus" && x2.Category == "LocationCategory"); };
                     }
@@ -622,7 +622,7 @@ namespace Export.ViewModel
                 }
                 else
                 {
-                    if (config.RecordType != DestinationType.Query)
+                    if (config.RecordType.ToString() != "Query")
                     {
                         var kis = this.keyvalueTemplates.GetAllKeyinfos();
                         selectKeyvalues = x2 => { return kis.Any(y => x2.Name == y.Name && x2.Category == y.Category); };

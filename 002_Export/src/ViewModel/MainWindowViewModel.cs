@@ -21,7 +21,7 @@ using System.Windows.Threading;
 
 namespace Export.ViewModel
 {
-    public class MainWindowViewModel : ViewModelBase, IStatusMessageCallback
+    public class MainWindowViewModel : ViewModelBase, ExportSvc.IStatusMessageCallback
     {
         #region Fields
 
@@ -1052,19 +1052,19 @@ namespace Export.ViewModel
         {
             switch (msg.Type)
             {
-                case NotificationType.nfNotifyConfig:
+                case NotificationType.Refresh:
                     GetConfigData();
                     break;
 
-                case NotificationType.nfNotifyStatusMessage:
+                case NotificationType.Status:
                     StatusBarText = msg.Message;
                     break;
 
-                case NotificationType.nfNotifyErrorMessage:
+                case NotificationType.Error:
                     StatusBarText = msg.Message;
                     break;
 
-                case NotificationType.nfNotifyClientShutdown:
+                case NotificationType.Disconnect:
                     // Must be sure that we shut down callback interface from client and
                     // that client only close its connection.
                     try

@@ -1,5 +1,4 @@
 using ExportService.Contract;
-using Infrastructure;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -22,15 +21,15 @@ namespace Export.ViewModel
 			this.config = cfg;
             this.operationType = wet;
 
-            if(this.operationType == WizardEditType.NEW)
+            if(this.operationType == WizardEditType.WET_ADD)
             {
                 DateTime now = DateTime.Now;
                 this.config.SchedulerStartTime = new TimeSpan(now.Hour, now.Minute, 0);
-                this.config.SchedulerType = ScheduleType.EveryDay;
+                this.config.SchedulerType = ScheduleType.Daily;
                 this.config.IntervalTime = new TimeSpan(0, 1, 0, 0);
             }
 
-			if (this.config.SchedulerType == ScheduleType.EveryDay)
+			if (this.config.SchedulerType == ScheduleType.Daily)
 			{
 				this.IsEveryDayEnabled = true;
 				this.IsEveryHourEnabled = false;
@@ -51,7 +50,7 @@ namespace Export.ViewModel
         {
             get
             {
-                if(this.Config.RecordType == DestinationType.FLAT_FILE)
+                if(this.Config.RecordType == DestinationType.CSV)
                 {
                     return Visibility.Visible;
                 }
@@ -82,18 +81,18 @@ namespace Export.ViewModel
         {
             get
             {
-                return this.config.SchedulerType != ScheduleType.Run;
+                return this.config.SchedulerType != ScheduleType.None;
 
             }
             set
             {
 				if(value == true)
 				{
-					this.config.SchedulerType = ScheduleType.EveryDay;
+					this.config.SchedulerType = ScheduleType.Daily;
 				}
 				else
 				{
-					this.config.SchedulerType = ScheduleType.Run;
+					this.config.SchedulerType = ScheduleType.None;
 				}
                 OnPropertyChanged(nameof(this.IsScheduled));
 				OnPropertyChanged(nameof(this.IsEveryDayEnabled));
@@ -105,12 +104,12 @@ namespace Export.ViewModel
 		{
 			get
 			{
-				return this.config.SchedulerType == ScheduleType.EveryDay;
+				return this.config.SchedulerType == ScheduleType.Daily;
 			}
 			set
 			{
-				this.config.SchedulerType = value == true ? ScheduleType.EveryDay : ScheduleType.EveryHour;
-				if (this.config.SchedulerType == ScheduleType.EveryDay)
+				this.config.SchedulerType = value == true ? ScheduleType.Daily : ScheduleType.HourMinutesInterval;
+				if (this.config.SchedulerType == ScheduleType.Daily)
 				{
 					this.IsEveryDayEnabled = true;
 					this.IsEveryHourEnabled = false;
@@ -193,12 +192,12 @@ namespace Export.ViewModel
 		{
 			get
 			{
-				return this.config.SchedulerType == ScheduleType.EveryHour;
+				return this.config.SchedulerType == ScheduleType.HourMinutesInterval;
 			}
 			set
 			{
-				this.config.SchedulerType = value == true ? ScheduleType.EveryHour : ScheduleType.EveryDay;
-				if (this.config.SchedulerType == ScheduleType.EveryHour)
+				this.config.SchedulerType = value == true ? ScheduleType.HourMinutesInterval : ScheduleType.Daily;
+				if (this.config.SchedulerType == ScheduleType.HourMinutesInterval)
 				{
 					this.IsEveryDayEnabled = false;
 					this.IsEveryHourEnabled = true;

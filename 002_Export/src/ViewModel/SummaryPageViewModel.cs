@@ -75,7 +75,7 @@ namespace Export.ViewModel
       {
          get
          {
-            if (config.SchedulerType != ScheduleType.Never)
+            if (config.SchedulerType != ScheduleType.None)
                return Export.Properties.Strings.SummaryPageViewModel_Yes;
             return Export.Properties.Strings.SummaryPageViewModel_No;
          }
@@ -88,11 +88,11 @@ namespace Export.ViewModel
       {
          get
          {
-            if (config.SchedulerType != ScheduleType.Never)
+            if (config.SchedulerType != ScheduleType.None)
             {
                if (config.SchedulerType == ScheduleType.Daily)
                   return string.Format(Export.Properties.Strings.SummaryPageViewModel_ScheduleDescEveryDay, config.SchedulerStartTime.Hours, config.SchedulerStartTime.Minutes);
-               else if (config.SchedulerType == ScheduleType.Periodic)
+               else if (config.SchedulerType == ScheduleType.HourMinutesInterval)
                   return string.Format(Export.Properties.Strings.SummaryPageViewModel_ScheduleDescEveryHour, config.IntervalTime.Hours, config.IntervalTime.Minutes, config.SchedulerStartTime.Hours, config.SchedulerStartTime.Minutes);
             }
             return string.Empty;
@@ -111,7 +111,7 @@ namespace Export.ViewModel
                App.MySQLSettings.Sync();
                return string.Format("Data Sources={0}; Database={1}", App.MySQLSettings.Hostname, config.DatabaseName);
             }
-            else if (Config.RecordType == DestinationType.MSSQL)
+            else if (Config.RecordType == DestinationType.SQLServer)
             {
                App.SQLServerSettings.Sync();
 
@@ -121,7 +121,7 @@ namespace Export.ViewModel
             }
 
 
-            else if (config.SchedulerType != ScheduleType.Never)
+            else if (config.SchedulerType != ScheduleType.None)
             {
                return config.CsvDestinationPath;
             }
@@ -137,7 +137,7 @@ namespace Export.ViewModel
             if (Config.RecordType != DestinationType.CSV)
                return Export.Properties.Strings.SummaryPageViewModel_SaveFileToDB;
 
-            if (config.SchedulerType != ScheduleType.Never)
+            if (config.SchedulerType != ScheduleType.None)
                return Export.Properties.Strings.SummaryPageViewModel_SaveFileAt;
 
             return String.Empty;

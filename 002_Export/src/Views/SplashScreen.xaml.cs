@@ -12,6 +12,8 @@ namespace Export.Views
         /// board is the fade-out storyboard. The window closes only when it completes, so
         /// CloseSplashScreen returns while the splash is still visible.
         /// </summary>
+        private System.Windows.Media.Animation.Storyboard board => (System.Windows.Media.Animation.Storyboard)Resources["board"];
+
         public SplashScreen()
         {
             this.InitializeComponent();

@@ -1,0 +1,94 @@
+// Compile-only stand-in for DevExpress 20.2 (see DevExpress.Xpf.Core.v20.2.csproj): the editors of
+// DevExpress.Xpf.Editors that the client's XAML and C# use. No behaviour.
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+
+namespace DevExpress.Xpf.Editors
+{
+    public class EditValueChangingEventArgs : RoutedEventArgs
+    {
+        public object OldValue { get; set; }
+        public object NewValue { get; set; }
+    }
+
+    public delegate void EditValueChangingEventHandler(object sender, EditValueChangingEventArgs e);
+
+    public class BaseEdit : Control
+    {
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit));
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(BaseEdit));
+        public object EditValue { get { return GetValue(EditValueProperty); } set { SetValue(EditValueProperty, value); } }
+        public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
+        public event EditValueChangingEventHandler EditValueChanging;
+    }
+
+    public class TextEditBase : BaseEdit
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextEditBase));
+        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
+    }
+
+    public enum MaskType { None, DateTime, DateTimeAdvancingCaret, Numeric, RegEx, Regular, Simple, TimeSpan }
+
+    public class TextEdit : TextEditBase
+    {
+        public string Mask { get; set; }
+        public MaskType MaskType { get; set; }
+    }
+
+    public class PasswordBoxEdit : TextEditBase { }
+
+    public enum GlyphKind { None, User, Custom, Apply, Cancel, DropDown, Down, Edit, First, Last, Left, Minus, Next, Plus, Prev, Redo, Refresh, Right, Search, Undo, Up, Folder }
+
+    public class ButtonInfo : DependencyObject
+    {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ButtonInfo));
+        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
+        public object Content { get; set; }
+        public GlyphKind GlyphKind { get; set; }
+        public Thickness Padding { get; set; }
+    }
+
+    public enum SpinButtonKind { Default, Horizontal, Vertical }
+
+    public class SpinButtonInfo : ButtonInfo
+    {
+        public bool IsLeft { get; set; }
+        public SpinButtonKind Kind { get; set; }
+    }
+
+    [ContentProperty("Buttons")]
+    public class ButtonEdit : TextEdit
+    {
+        public bool AllowDefaultButton { get; set; }
+        public Collection<ButtonInfo> Buttons { get; } = new Collection<ButtonInfo>();
+    }
+
+    public class SpinEdit : ButtonEdit
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(decimal), typeof(SpinEdit));
+        public decimal Value { get { return (decimal)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
+        public decimal? MinValue { get; set; }
+        public decimal? MaxValue { get; set; }
+    }
+
+    public class DateEdit : ButtonEdit { }
+
+    [ContentProperty("Items")]
+    public class ComboBoxEdit : ButtonEdit
+    {
+        public Collection<object> Items { get; } = new Collection<object>();
+        public int SelectedIndex { get; set; }
+    }
+
+    public class ListBoxEdit : BaseEdit { }
+}
+
+namespace DevExpress.Xpf.Editors.Internal
+{
+    /// <summary>Stand-in: the client's XAML declares this namespace without using a type of it.</summary>
+    public static class EditorsInternalNamespace { }
+}
