@@ -33,7 +33,8 @@ namespace ExportService.Contract
         House,
         Section,
         Pen,
-        ClimateZone
+        ClimateZone,
+        Unknown
     }
 
     public enum DBServerType
@@ -64,6 +65,7 @@ namespace ExportService.Contract
         WrongUsernamePassword,
         WebAccessConnectionError,
         DBConnectionError,
+        LocationsError,
         NotRunYet = 998,
         GeneralFailureError = 999
     }

@@ -1,4 +1,3 @@
-using Configs;
 using ExportService.Contract;
 using System.Linq;
 using System.Net.NetworkInformation;

@@ -1,4 +1,3 @@
-using Configs;
 using ExportService.Contract;
 using ExportService.Data;
 using ExportService.Extensions;
@@ -53,14 +52,14 @@ namespace ExportService.Core
             var type = cfg.RecordType;
             switch (type)
             {
-                case DestinationType.CSVFile:
+                case DestinationType.CSV:
                     //Use it to support CSV file for localized number regions
                     string listSeparator = string.Empty;
                     TryGetSetting<string>("listSeparator", out listSeparator, string.Empty);
                     return new CsvProvider(cfg, listSeparator);
-                case DestinationType.SQLServerDatabase:
+                case DestinationType.SQLServer:
                     return new SQLServerProvider(cfg.DatabaseName, Configs.ConfigSettings.SqlServer);
-                case DestinationType.MySqlDatabase:
+                case DestinationType.MySQL:
                     return new MySQLProvider(cfg.DatabaseName, Configs.ConfigSettings.MySql);
                 default:
                     return new NullSourceProvider();
@@ -73,7 +72,7 @@ namespace ExportService.Core
         /// <param name="cfg"></param>
         public async void AddNewSchedule(Contract.Configuration cfg)
         {
-            if (cfg.TypeOfJob == JobType.Autogen)
+            if (cfg.TypeOfJob == JobType.FullDownload)
             {
                 throw new NotSupportedException();
             }
@@ -83,7 +82,7 @@ namespace ExportService.Core
             await AddHistoricalJob(cfg);
 
             //Scheduler time as the next start time (for the time belt)
-            if (cfg.SchedulerType == ScheduleType.Disabled)
+            if (cfg.SchedulerType == ScheduleType.None)
             {
                 LoggerService.Instance.Info($"Trigger not created as the config {cfg.Name}[{cfg.Id}] does not specify any");
                 return;
@@ -237,7 +236,7 @@ namespace ExportService.Core
                 foreach (KeyValuePair<string, IStatusMessageCallback> co in notify)
                 {
                     Console.WriteLine(co.Value.ToString());
-                    co.Value.Notify(new Contract.Notification(NotificationType.UpdateEnd, string.Empty));
+                    co.Value.Notify(new Contract.Notification(NotificationType.Disconnect, string.Empty));
                 }
                 notify.Clear();
             }
@@ -286,7 +285,7 @@ namespace ExportService.Core
             {
                 if (notify.ContainsKey(name))
                 {
-                    notify[name].Notify(new Contract.Notification(NotificationType.UpdateEnd, string.Empty));
+                    notify[name].Notify(new Contract.Notification(NotificationType.Disconnect, string.Empty));
                 }
                 notify.Remove(name);
             }
@@ -302,7 +301,7 @@ namespace ExportService.Core
 
         public void SendMessage(string message)
         {
-            NotifyClients(new Contract.Notification(NotificationType.Information, message));
+            NotifyClients(new Contract.Notification(NotificationType.Status, message));
         }
 
         public void SendError(string message)
@@ -411,7 +410,7 @@ namespace ExportService.Core
             {
                 return new Quartz.TriggerKey("dailytrigger-" + cfg.Name, cfg.Id);
             }
-            else if (cfg.SchedulerType == ScheduleType.Interval)
+            else if (cfg.SchedulerType == ScheduleType.HourMinutesInterval)
             {
                 return new Quartz.TriggerKey("intervaltrigger-" + cfg.Name, cfg.Id);
             }
@@ -520,14 +519,14 @@ namespace ExportService.Core
             {
                 switch (cfg.RecordType)
                 {
-                    case DestinationType.CSVFile:
+                    case DestinationType.CSV:
                         job = JobBuilder.Create<CsvOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
                             .Build();
                         break;
-                    case DestinationType.MySqlDatabase:
-                    case DestinationType.SQLServerDatabase:
+                    case DestinationType.MySQL:
+                    case DestinationType.SQLServer:
                         job = JobBuilder.Create<DBOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
@@ -556,15 +555,15 @@ namespace ExportService.Core
             {
                 switch (cfg.RecordType)
                 {
-                    case DestinationType.CSVFile:
+                    case DestinationType.CSV:
                         job = JobBuilder.Create<CsvOutputHistoricalDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
                             .StoreDurably()
                             .Build();
                         break;
-                    case DestinationType.MySqlDatabase:
-                    case DestinationType.SQLServerDatabase:
+                    case DestinationType.MySQL:
+                    case DestinationType.SQLServer:
                         job = JobBuilder.Create<DBOutputHistoricalDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
@@ -594,11 +593,11 @@ namespace ExportService.Core
             {
                 switch (cfg.RecordType)
                 {
-                    case DestinationType.CSVFile:
+                    case DestinationType.CSV:
                         //do not support csv
                         break;
-                    case DestinationType.MySqlDatabase:
-                    case DestinationType.SQLServerDatabase:
+                    case DestinationType.MySQL:
+                    case DestinationType.SQLServer:
                         job = JobBuilder.Create<MissedScheduleJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
@@ -736,7 +735,7 @@ namespace ExportService.Core
             filename = filename.Replace(">", string.Empty);
             filename = filename.Replace("|", string.Empty);
 
-            if (config.CsvFileOutputOption == CsvOutputOption.CreateUnique)
+            if (config.CsvFileOutputOption == CsvOutputOption.Append)
             {
                 filename = $"{filename}.{config.RecordType.ToString( )}";
             }

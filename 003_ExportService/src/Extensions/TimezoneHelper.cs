@@ -5,7 +5,7 @@ namespace ExportService.Extensions
 {
     public static class TimezoneHelper
     {
-        public static DateTimeOffset ConvertDateTimeOffsetToSpecificTZ(DateTimeOffset localTime, string timezoneId)
+        public static DateTimeOffset ConvertDateTimeOffsetToSpecificTZ(this DateTimeOffset localTime, string timezoneId)
         {
             return new DateTimeOffset(localTime.Ticks, GetTimeZonInfo(timezoneId).GetUtcOffset(localTime));
 

@@ -86,7 +86,7 @@ namespace ExportService.Infrastructure
                             Id = x.Element("Id").Value,
                             Name = x.Element("Name").Value,
                             Enabled = x.Element("Enabled").Value.AsBool(),
-                            TypeOfJob = x.Element("JobType") == null ? JobType.Instant : (JobType)Enum.Parse(typeof(JobType), x.Element("JobType")?.Value, true),
+                            TypeOfJob = x.Element("JobType") == null ? JobType.Normal : (JobType)Enum.Parse(typeof(JobType), x.Element("JobType")?.Value, true),
                             WAUrl = x.Element("WAUrl").Value,
                             Username = x.Element("Username").Value,
                             SchedulerType = (ScheduleType)Enum.Parse(typeof(ScheduleType), x.Element("SchedulerType").Value),
@@ -95,7 +95,7 @@ namespace ExportService.Infrastructure
                             RecordType = (DestinationType)Enum.Parse(typeof(DestinationType), x.Element("RecordType").Value),
                             DatabaseName = x.Element("DatabaseName")?.Value,
                             CsvDestinationPath = x.Element("CsvDestinationPath")?.Value,
-                            CsvFileOutputOption = x.Element("CsvFileOutputOption") == null ? CsvOutputOption.SingleFile : (CsvOutputOption)Enum.Parse(typeof(CsvOutputOption), x.Element("CsvFileOutputOption").Value),
+                            CsvFileOutputOption = x.Element("CsvFileOutputOption") == null ? CsvOutputOption.Append : (CsvOutputOption)Enum.Parse(typeof(CsvOutputOption), x.Element("CsvFileOutputOption").Value),
                             TimeZoneId = x.Element("TimeZoneId").Value,
                             ModifiedDate = DateTimeOffset.Parse(x.Element("ModifiedDate").Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal),
                             CsvFarmLocation = x.Descendants("Location")?.Select(y => new WALocation()

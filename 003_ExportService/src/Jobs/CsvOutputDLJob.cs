@@ -1,4 +1,3 @@
-using ExportService.Configs;
 using ExportService.Data;
 using ExportService.Extensions;
 using ObbeTix.Tools;

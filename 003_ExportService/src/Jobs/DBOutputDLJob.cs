@@ -1,4 +1,3 @@
-using ExportService.Configs;
 using ExportService.Data;
 using ExportService.Extensions;
 using ObbeTix.Tools;
@@ -179,7 +178,7 @@ namespace ExportService.Jobs
                 Log.Debug($"Job-main: {CurrentConfig.Name}, formatting keyvalues and add to CurrentProvider");
                 addKVTask = Task.Run(() =>
                 {
-                    var filteredKV = DBJobHelper.FilterKeyvalue(CurrentConfig, keyvalueQuery.Result, ConfigSettings.FilteredKeyvalue);
+                    var filteredKV = DBJobHelper.FilterKeyvalue(CurrentConfig, keyvalueQuery.Result, Configs.ConfigSettings.FilteredKeyvalue);
 
                     #region Grouping keyvalue by location for optimization purposes
                     IEnumerable<WAOKeyvalue> groupedKVlist = null;
@@ -217,7 +216,7 @@ namespace ExportService.Jobs
 
             CurrentProvider.Final();
 
-            if (Forced == ForcedDownload.Normal)
+            if (Forced == ForcedTriggerOption.None)
             {
                 Log.Debug($"Job-main: {CurrentConfig.Name}, Create a trigger for missed schedule");
                 ExportService.Core.ExportServer.Instance.TriggerMissedScheduleJobDelayed(CurrentConfig.Id, Context.FireTimeUtc);

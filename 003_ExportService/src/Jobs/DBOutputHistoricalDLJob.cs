@@ -1,10 +1,8 @@
-using ExportService.Configs;
 using ExportService.Contract;
 using ExportService.Core;
 using ExportService.Data;
 using ExportService.Extensions;
 using ExportService.Model;
-using ExportService.Model.WAModel;
 using ObbeTix.Tools;
 using ObbeTix.Tools.QueryFilters;
 using ObbeTix.Tools.WAObjects;
@@ -351,7 +349,7 @@ namespace ExportService.Jobs
 				ErrorCode errorCode = CurrentProvider.AddOrUpdateKeyvalue(tuple);
 				string keyName = tuple.First().Name;
 				string locName = tuple.First().LocationId;
-				if (errorCode != ErrorCode.OK)
+				if (errorCode != ErrorCode.OK && errorCode != ErrorCode.Inserted)
 				{
 					Log.Warn($"History upload FAILED for {keyName} {index+1}/{total} {locName}");
 				}
@@ -490,7 +488,7 @@ namespace ExportService.Jobs
 			Log.Debug($"{histMsgHeader}, {CurrentConfig.Name}, formatting keyvalues");
 			if (addUnits)
 			{
-				DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, waKeyvalues);
+				DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, waKeyvalues, CurrentProvider);
 			}
 
 			return WAJobStatus.OK;

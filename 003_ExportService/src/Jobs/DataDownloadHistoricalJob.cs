@@ -1,5 +1,4 @@
 using System;
-using ExportService.Configs;
 using ExportService.Data;
 using WAO = ObbeTix.Tools.WAObjects;
 using Quartz;

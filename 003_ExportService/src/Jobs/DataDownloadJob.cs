@@ -50,7 +50,7 @@ namespace ExportService.Jobs
                 Log.Info($"Job: {CurrentConfig.Name} is triggerred at {context.FireTimeUtc.LocalDateTime}, by {key}");
 
 
-                if (Forced == ForcedTriggerOption.NoForcedTrigger && !CurrentConfig.Enabled)
+                if (Forced == ForcedTriggerOption.None && !CurrentConfig.Enabled)
                 {
                     Log.Info($"Job: {CurrentConfig.Name} is not enabled for scheduled run!");
 
@@ -60,7 +60,7 @@ namespace ExportService.Jobs
                 NotifyUI($"Job: {CurrentConfig.Name} is started at {context.FireTimeUtc.LocalDateTime}");
 
                 CurrentConfig.LastRun = context.FireTimeUtc;
-                if (Forced == ForcedTriggerOption.NoForcedTrigger)
+                if (Forced == ForcedTriggerOption.None)
                 {
                     CurrentConfig.NextRun = context.NextFireTimeUtc.Value;
                     Log.Debug($"   Next firing time = { context.NextFireTimeUtc?.LocalDateTime}");
@@ -76,14 +76,14 @@ namespace ExportService.Jobs
                     switch (result)
                     {
                         case ErrorCode.ConnectionFailed:
-                            CurrentConfig.StatusOfLastRun = ExecuteStatus.ApplicationError;
+                            CurrentConfig.StatusOfLastRun = ExecuteStatus.DBConnectionError;
                             context.Result = "Connection to database failed";
                             Log.Error($"Job: {CurrentConfig.Name}m cannot connect to database!");
 
                             break;
                         
                         case ErrorCode.InvalidSetting:
-                            CurrentConfig.StatusOfLastRun = ExecuteStatus.HasOutputSettingError;
+                            CurrentConfig.StatusOfLastRun = ExecuteStatus.DBConfig_Error;
                             context.Result = "Output setting is invalid";
                             Log.Error($"Job: {CurrentConfig.Name} has incorrect output setting!");
 
@@ -92,7 +92,7 @@ namespace ExportService.Jobs
                         case ErrorCode.HostnameNull:
                         case ErrorCode.UsernameNull:
                         case ErrorCode.PasswordNull:
-                            CurrentConfig.StatusOfLastRun = ExecuteStatus.HasOutputSettingError;
+                            CurrentConfig.StatusOfLastRun = ExecuteStatus.DBConfig_Error;
                             context.Result = "DB setting is not complete";
                             Log.Error($"Job: {CurrentConfig.Name} has incorrect output setting!");
 
@@ -100,14 +100,14 @@ namespace ExportService.Jobs
                             break;
 
                         case ErrorCode.InvalidDestinationPath:
-                            CurrentConfig.StatusOfLastRun = ExecuteStatus.OutputCSVPathError;
+                            CurrentConfig.StatusOfLastRun = ExecuteStatus.CSVError;
                             context.Result = "CSV output path is invalid";
                             Log.Error($"Job: {CurrentConfig.Name} has invalid destination path!");
 
                             break;
 
                         case ErrorCode.Others:
-                            CurrentConfig.StatusOfLastRun = ExecuteStatus.OtherError;
+                            CurrentConfig.StatusOfLastRun = ExecuteStatus.GeneralFailureError;
                             context.Result = "Generic error occurred";
                             Log.Error($"Job: {CurrentConfig.Name} has encountered an error!");
                             break;
@@ -136,7 +136,7 @@ namespace ExportService.Jobs
 
                     if (!connected)
                     {
-                        CurrentConfig.StatusOfLastRun = ExecuteStatus.NoConnectionToWebAccess;
+                        CurrentConfig.StatusOfLastRun = ExecuteStatus.WebAccessConnectionError;
                         context.Result = "No connection to webaccess";
                         WAClient.Stop();
                         return;
@@ -170,7 +170,7 @@ namespace ExportService.Jobs
                     if (output == WAJobStatus.OK)
                     {
                         CurrentConfig.LastSuccessRun = context.FireTimeUtc;
-                        CurrentConfig.StatusOfLastRun = ExecuteStatus.Success;
+                        CurrentConfig.StatusOfLastRun = ExecuteStatus.OK;
 
                         Log.Info($"Job: {CurrentConfig.Name}, success");
                         NotifyUI($"Job: {CurrentConfig.Name}, success");
@@ -372,24 +372,24 @@ namespace ExportService.Jobs
             switch (jobStatus)
             {
                 case WAJobStatus.OK:
-                    return ExecuteStatus.Success;
+                    return ExecuteStatus.OK;
 
                 case WAJobStatus.Hist_NoBatchData:
                 case WAJobStatus.BatchesError:
-                    return ExecuteStatus.HasNoKeyvalueData;
+                    return ExecuteStatus.NoKeyvalue;
 
                 case WAJobStatus.Hist_InvalidDateRange:
-                    return ExecuteStatus.OtherError;
+                    return ExecuteStatus.GeneralFailureError;
 
                 case WAJobStatus.Hist_DownloadFailed:
-                    return ExecuteStatus.OtherError;
+                    return ExecuteStatus.GeneralFailureError;
 
                 case WAJobStatus.ConnectionError:
-                    return ExecuteStatus.NoConnectionToWebAccess;
+                    return ExecuteStatus.WebAccessConnectionError;
 
                 case WAJobStatus.KeyvalueError:
                 case WAJobStatus.KeyinfoError:
-                    return ExecuteStatus.KeyValueError;
+                    return ExecuteStatus.KeyvaluesError;
 
                 case WAJobStatus.LocationError:
 
@@ -398,10 +398,10 @@ namespace ExportService.Jobs
                     
                 case WAJobStatus.ApplicationError:
                 case WAJobStatus.GenericOutputError:
-                    return ExecuteStatus.OtherError;
+                    return ExecuteStatus.GeneralFailureError;
 
                 default:
-                    return ExecuteStatus.Success;
+                    return ExecuteStatus.OK;
             }
         }
 

@@ -16,6 +16,7 @@ namespace ExportService.Model
         QueryFailed,
 
         OK,
+        Inserted,
 
         Others
     }
