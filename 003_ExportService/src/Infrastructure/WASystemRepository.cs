@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExportService.Data;
@@ -39,6 +40,40 @@ namespace ExportService.Infrastructure
             {
                 items.Clear();
                 items.AddRange(data);
+            }
+        }
+
+        /// <summary>
+        /// Adds a system; one without an Id gets a new one
+        /// </summary>
+        public bool Add(WebAccess wa)
+        {
+            lock (items)
+            {
+                if (string.IsNullOrWhiteSpace(wa.Id))
+                {
+                    wa.Id = Guid.NewGuid().ToString();
+                }
+                items.Add(wa);
+                return true;
+            }
+        }
+
+        public bool Update(WebAccess wa)
+        {
+            lock (items)
+            {
+                var existing = items.FirstOrDefault(x => x.Id == wa.Id);
+                existing?.CopyFrom(wa);
+                return existing != null;
+            }
+        }
+
+        public bool Remove(WebAccess wa)
+        {
+            lock (items)
+            {
+                return items.RemoveAll(x => x.Id == wa.Id) > 0;
             }
         }
 
