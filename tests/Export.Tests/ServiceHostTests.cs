@@ -219,6 +219,9 @@ namespace Export.Tests
             var svc = service.CreateChannel();
             Assert.True(svc.AddConfig(NewConfig(name)));
             Assert.True(svc.AddWASystem(new WASystem { Name = "Farm R", Url = url, Username = "farmer", Password = "pw" }));
+            // A MySQL server without host name is not written to config.xml; it must read back empty
+            Assert.True(svc.GetServerSettings("MySql", out var mysqlBefore));
+            Assert.True(svc.SaveServerSettings("MySql", new DBSetting { Hostname = "" }));
             Close(svc);
 
             service.Restart();
@@ -230,9 +233,12 @@ namespace Export.Tests
                 Assert.NotNull(cfg);
                 Assert.Equal(("Temp", "F1"), (cfg.CsvKeyValues.Single().Name, cfg.CsvFarmLocation.Single().Id));
                 Assert.True(svc.IsWASystemAvailable(url, "farmer"));
+                Assert.True(svc.GetServerSettings("MySql", out var mysql));
+                Assert.True(string.IsNullOrEmpty(mysql.Hostname));
             }
             finally
             {
+                svc.SaveServerSettings("MySql", mysqlBefore);
                 svc.GetAllConfigs().Where(c => c.Name == name).ToList().ForEach(c => svc.RemoveConfig(c.Id));
                 svc.GetAllWASystem().Where(x => x.Url == url).ToList().ForEach(x => svc.RemoveWASystem(x));
                 Close(svc);

@@ -129,7 +129,7 @@ namespace ExportService.Infrastructure
                             Username = z.Element("Username").Value,
                             Password = ExportAppEncryption.Decrypt(z.Element("Password").Value),
                             DatabaseType = DBServerType.MySql
-                        }).FirstOrDefault();
+                        }).FirstOrDefault() ?? new DBSetting { DatabaseType = DBServerType.MySql };
 
                         ConfigSettings.SqlServer = root.Elements("sqlserver").Select(z => new DBSetting
                         {
@@ -138,7 +138,7 @@ namespace ExportService.Infrastructure
                             Username = z.Element("Username").Value,
                             Password = ExportAppEncryption.Decrypt(z.Element("Password").Value),
                             DatabaseType = DBServerType.SqlServer
-                        }).FirstOrDefault();
+                        }).FirstOrDefault() ?? new DBSetting { DatabaseType = DBServerType.SqlServer };
 
                         LoadFilterKeyvalues();
                         var configurationList = LoadStatusConfiguration();
