@@ -33,7 +33,8 @@ namespace ExportService
             // Mono reports UserInteractive false even on a terminal; under Mono a service is hosted
             // by mono-service.exe, which is then the first command-line argument.
             bool isMono = Type.GetType("Mono.Runtime") != null;
-            if (!Environment.UserInteractive && !(isMono && !Environment.GetCommandLineArgs()[0].EndsWith("mono-service.exe", StringComparison.OrdinalIgnoreCase)))
+            bool foreground = Environment.UserInteractive || isMono && !Environment.GetCommandLineArgs()[0].EndsWith("mono-service.exe", StringComparison.OrdinalIgnoreCase);
+            if (!foreground)
             {
                 ServiceBase.Run(service);
                 return;
