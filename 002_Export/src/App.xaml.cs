@@ -149,8 +149,8 @@ namespace Export
             try
             {
                 if (ExportSvcClient == null ||
-                    ExportSvcClient.State != System.ServiceModel.CommunicationState.Created ||
-                ExportSvcClient.State != System.ServiceModel.CommunicationState.Opened ||
+                    ExportSvcClient.State != System.ServiceModel.CommunicationState.Created &&
+                ExportSvcClient.State != System.ServiceModel.CommunicationState.Opened &&
                 ExportSvcClient.State != System.ServiceModel.CommunicationState.Opening)
                 {
                     ExportSvcClient = new ExportSvc.ExportV3ServicesClient();
@@ -176,6 +176,8 @@ namespace Export
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // No App.xaml: the styles the views name by StaticResource are merged here.
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Export;component/src/Resource/Styles.xaml", UriKind.Relative) });
 
             DevExpress.Xpf.Core.ClearAutomationEventsHelper.IsEnabled = false;
 

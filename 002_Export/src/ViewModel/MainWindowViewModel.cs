@@ -352,7 +352,7 @@ namespace Export.ViewModel
 
                 Configdataitem itemToSelect = null;
                 if (selectedItemBeforeSave != null)
-                    itemToSelect = this.configdata.FirstOrDefault(config => config.WAURL.Equals(selectedItemBeforeSave.WAURL) && config.ConfigName.Equals(selectedItemBeforeSave.ConfigName));
+                    itemToSelect = this.configdata.FirstOrDefault(config => config.WAURL == selectedItemBeforeSave.WAURL && config.ConfigName.Equals(selectedItemBeforeSave.ConfigName));
 
                 this.SelectedItem = itemToSelect;
 
@@ -568,7 +568,7 @@ namespace Export.ViewModel
 
             try
             {
-                if (this.client == null || this.client.State != CommunicationState.Created || this.client.State != CommunicationState.Opened || this.client.State != CommunicationState.Opening)
+                if (this.client == null || this.client.State != CommunicationState.Created && this.client.State != CommunicationState.Opened && this.client.State != CommunicationState.Opening)
                 {
                     this.client = new StatusMessageClient(new InstanceContext(this));
                 }
