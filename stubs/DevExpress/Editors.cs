@@ -75,7 +75,13 @@ namespace DevExpress.Xpf.Editors
         public decimal? MaxValue { get; set; }
     }
 
-    public class DateEdit : ButtonEdit { }
+    public class DateEdit : ButtonEdit
+    {
+        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof(System.DateTime?), typeof(DateEdit));
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof(System.DateTime?), typeof(DateEdit));
+        public System.DateTime? MinValue { get { return (System.DateTime?)GetValue(MinValueProperty); } set { SetValue(MinValueProperty, value); } }
+        public System.DateTime? MaxValue { get { return (System.DateTime?)GetValue(MaxValueProperty); } set { SetValue(MaxValueProperty, value); } }
+    }
 
     [ContentProperty("Items")]
     public class ComboBoxEdit : ButtonEdit
