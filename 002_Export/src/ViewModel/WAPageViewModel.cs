@@ -234,7 +234,8 @@ namespace Export.ViewModel
 
                 if (propertyName == "WAUrl")
                 {
-                    ValidateURL();
+                    Task.Run(async () => await ValidateURL()).Wait();
+                    result = errorMessage;
                 }
                 if (propertyName == "Password")
                 {
@@ -289,10 +290,11 @@ namespace Export.ViewModel
                 webAccessSystems.Add(item);
         }
 
-        private async void ValidateURL()
+        private async Task ValidateURL()
         {
             try
             {
+                errorMessage = null;
                 ANSpinner = Visibility.Visible;
                 if (String.IsNullOrWhiteSpace(WAUrl))
                     return;
