@@ -83,11 +83,11 @@ namespace DevExpress.Xpf.Editors
         public System.DateTime? MaxValue { get { return (System.DateTime?)GetValue(MaxValueProperty); } set { SetValue(MaxValueProperty, value); } }
     }
 
-    [ContentProperty("Items")]
     public class ComboBoxEdit : ButtonEdit
     {
-        public Collection<object> Items { get; } = new Collection<object>();
-        public int SelectedIndex { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboBoxEdit));
+        public object ItemsSource { get { return GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
+        public string DisplayMember { get; set; }
     }
 
     public class ListBoxEdit : BaseEdit { }
