@@ -124,6 +124,8 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListView : DataViewBase
     {
+        public string KeyFieldName { get; set; }
+        public string ParentFieldName { get; set; }
         public bool AutoWidth { get; set; }
         public bool ShowNodeImages { get; set; }
         public void ExpandNode(int rowHandle) { }
