@@ -90,7 +90,14 @@ namespace DevExpress.Xpf.Editors
         public string DisplayMember { get; set; }
     }
 
-    public class ListBoxEdit : BaseEdit { }
+    public class ListBoxEdit : BaseEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ListBoxEdit));
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(ListBoxEdit));
+        public object ItemsSource { get { return GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
+        public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
+        public string DisplayMember { get; set; }
+    }
 }
 
 namespace DevExpress.Xpf.Editors.Internal

@@ -31,5 +31,6 @@ namespace DevExpress.Mvvm.UI
         public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
         public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
         public string EventName { get; set; }
+        public bool PassEventArgsToCommand { get; set; }
     }
 }

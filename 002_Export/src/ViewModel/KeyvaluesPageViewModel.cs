@@ -367,6 +367,7 @@ namespace Export.ViewModel
                                 keyinfosWithAccess.ForEach(ki => availablekeyInfosDict[GetKeyInfoKey(ki)] = ki);
 
                                 var keyinfos = await client.GetKeyinfosAsync(false);
+                                this.allKeyinfos.Clear();
                                 foreach (var ki in keyinfos)
                                 {
                                     var k = new KeyInfo(ki.Advanced, ki.Name, ki.Category, ki.DisplayName, ki.DisplayCategory, ki.DisplayGroup, ki.Description, ki.Units, ki.ValueType);
@@ -381,6 +382,11 @@ namespace Export.ViewModel
                                 if (this.SelectedKVs == null || this.SelectedKVs.Count <= 0)
                                 {
                                     this.SelectedKVs = PopulateSelectedKV(cfg.CsvKeyValues);
+                                }
+                                else
+                                {
+                                    // Marks the kept selection in the rebuilt tree.
+                                    this.SelectedKVs = new ObservableCollection<KeyInfo>(this.SelectedKVs);
                                 }
                             }
                         }
@@ -607,27 +613,10 @@ namespace Export.ViewModel
 
             if (preselected == null || preselected.Count == 0 || selser.Count == 0)
             {
-                Func<KeyInfo, bool> selectKeyvalues = x2 => { return true; };
-                if (operationType == WizardEditType.WET_ADD)
-                {
-                    if (config.RecordType.ToString() == "Query")
-                    {
-                        selectKeyvalues = x2 => { return (x2.Name == "DayNumber" && x2.Category == "LocationCategory") || (x2.Name == "HouseStatus" && x2.Category == "LocationCategory"); };
-                    }
-                    else
-                    {
-                        var kis = this.keyvalueTemplates.GetAllKeyinfos();
-                        selectKeyvalues = x2 => { return kis.Any(y => x2.Name == y.Name && x2.Category == y.Category); };
-                    }
-                }
-                else
-                {
-                    if (config.RecordType.ToString() != "Query")
-                    {
-                        var kis = this.keyvalueTemplates.GetAllKeyinfos();
-                        selectKeyvalues = x2 => { return kis.Any(y => x2.Name == y.Name && x2.Category == y.Category); };
-                    }
-                }
+                // Every destination (001 has CSV, MySQL and SQL Server; no query destination) takes
+                // its default key values from the templates, for a new and an edited configuration.
+                var kis = this.keyvalueTemplates.GetAllKeyinfos();
+                Func<KeyInfo, bool> selectKeyvalues = x2 => { return kis.Any(y => x2.Name == y.Name && x2.Category == y.Category); };
 
                 foreach (var x in this.allKeyinfos)
                 {
