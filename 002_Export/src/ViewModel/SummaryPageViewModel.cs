@@ -81,6 +81,11 @@ namespace Export.ViewModel
          }
       }
 
+      public bool ScheduleTask
+      {
+         get { return config.SchedulerType != ScheduleType.None; }
+      }
+
       /// <summary>
       /// Gets Schedule Description
       /// </summary>
