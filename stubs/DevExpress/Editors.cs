@@ -18,7 +18,7 @@ namespace DevExpress.Xpf.Editors
 
     public class BaseEdit : Control
     {
-        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit));
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(BaseEdit));
         public object EditValue { get { return GetValue(EditValueProperty); } set { SetValue(EditValueProperty, value); } }
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
@@ -75,16 +75,29 @@ namespace DevExpress.Xpf.Editors
         public decimal? MaxValue { get; set; }
     }
 
-    public class DateEdit : ButtonEdit { }
-
-    [ContentProperty("Items")]
-    public class ComboBoxEdit : ButtonEdit
+    public class DateEdit : ButtonEdit
     {
-        public Collection<object> Items { get; } = new Collection<object>();
-        public int SelectedIndex { get; set; }
+        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof(System.DateTime?), typeof(DateEdit));
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof(System.DateTime?), typeof(DateEdit));
+        public System.DateTime? MinValue { get { return (System.DateTime?)GetValue(MinValueProperty); } set { SetValue(MinValueProperty, value); } }
+        public System.DateTime? MaxValue { get { return (System.DateTime?)GetValue(MaxValueProperty); } set { SetValue(MaxValueProperty, value); } }
     }
 
-    public class ListBoxEdit : BaseEdit { }
+    public class ComboBoxEdit : ButtonEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboBoxEdit));
+        public object ItemsSource { get { return GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
+        public string DisplayMember { get; set; }
+    }
+
+    public class ListBoxEdit : BaseEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ListBoxEdit));
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(ListBoxEdit));
+        public object ItemsSource { get { return GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
+        public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
+        public string DisplayMember { get; set; }
+    }
 }
 
 namespace DevExpress.Xpf.Editors.Internal
