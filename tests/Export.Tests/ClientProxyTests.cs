@@ -117,13 +117,11 @@ namespace Export.Tests
         private class Callback : ExportSvc.IStatusMessageCallback
         {
             public readonly ManualResetEventSlim Refreshed = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Disconnected = new ManualResetEventSlim();
 
             public void Notify(Notification msg)
             {
-                if (msg.Type == NotificationType.Refresh)
-                {
-                    Refreshed.Set();
-                }
+                (msg.Type == NotificationType.Refresh ? Refreshed : msg.Type == NotificationType.Disconnect ? Disconnected : null)?.Set();
             }
 
             public IAsyncResult BeginNotify(Notification msg, AsyncCallback callback, object asyncState)
@@ -138,7 +136,7 @@ namespace Export.Tests
         }
 
         [Fact]
-        public void StatusMessageClientReceivesTheRefreshAfterAConfigChange()
+        public void StatusMessageClientIsToldToRefreshAndToDisconnectWhenTheServiceStops()
         {
             var callback = new Callback();
             var status = new StatusMessageClient(new InstanceContext(callback),
@@ -159,9 +157,15 @@ namespace Export.Tests
                     Assert.True(client.SetConfigEnabled(id, enabled = !enabled));
                 }
                 Assert.True(callback.Refreshed.IsSet, "no refresh notification");
+
+                // A stopping service tells its clients to disconnect (Notify then aborts both proxies)
+                service.Restart();
+                Assert.True(callback.Disconnected.Wait(TimeSpan.FromSeconds(20)), "no disconnect when the service stopped");
             }
             finally
             {
+                client.Abort();
+                client = NewClient();
                 RemoveByName(client, name);
                 client.Abort();
                 // Closing a duplex channel waits out its close timeout under Mono
