@@ -523,6 +523,7 @@ namespace ExportService.Core
                         job = JobBuilder.Create<CsvOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
+                            .StoreDurably()
                             .Build();
                         break;
                     case DestinationType.MySQL:
@@ -530,6 +531,7 @@ namespace ExportService.Core
                         job = JobBuilder.Create<DBOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
+                            .StoreDurably()
                             .Build();
                         break;
                 }
