@@ -101,7 +101,7 @@ namespace ExportService.Core
         /// Stop an current scheduled job
         /// </summary>
         /// <param name="cfg"></param>
-        public async void StopSchedule(Contract.Configuration cfg)
+        public async Task StopSchedule(Contract.Configuration cfg)
         {
             var jk = new Quartz.JobKey(cfg.Id, cfg.RecordType.ToString());
             if (await scheduler.CheckExists(jk))
