@@ -247,6 +247,10 @@ namespace Export.Tests
             Assert.Matches(@"^\d+(\.\d)?$", rows[1][4]);
             Assert.Equal((19900 - 25 * 19).ToString(), rows[1][5]);
             Assert.Equal((17950 - 20 * 14).ToString(), rows[2][5]);
+            // the registered client heard the run and was told to refresh after it
+            var heard = watcher.Since(0).SkipWhile(n => !IsStart(n, cfg)).ToList();
+            Assert.Contains(heard, n => n.Type == NotificationType.Status && n.Message == $"Job: {cfg.Name}, success");
+            Assert.Equal(NotificationType.Refresh, heard.Last().Type);
         }
 
         [Fact]
