@@ -167,7 +167,11 @@ namespace Export.Tests
 
         Configuration Add(Configuration cfg)
         {
+            var mark = watcher.Count;
             Assert.True(svc.AddConfig(cfg));
+            // its refresh must not be taken for the end of the next run
+            if (registered)
+                Assert.True(watcher.WaitFor(mark, n => n.Any(x => x.Type == NotificationType.Refresh), TimeSpan.FromSeconds(20)));
             var added = svc.GetAllConfigs().Single(c => c.Name == cfg.Name);
             Register(added.Id);
             return added;
@@ -183,6 +187,8 @@ namespace Export.Tests
             for (var i = 0; i < 20 && !watcher.WaitFor(mark, n => n.Any(x => x.Type == NotificationType.Refresh), TimeSpan.FromSeconds(1)); i++)
                 svc.SetConfigEnabled(id, svc.GetConfig(id).Enabled);
             Assert.True(watcher.Count > mark, "no refresh after RegisterNotification");
+            // let the refreshes of the other touches come in before a run is watched
+            while (watcher.WaitFor(watcher.Count, n => n.Any(), TimeSpan.FromSeconds(1))) { }
             registered = true;
         }
 
@@ -269,7 +275,10 @@ namespace Export.Tests
             var kv = Count(db, "tblkeyvalues");
             Assert.True(kv >= 7, $"{kv} keyvalues");
             Assert.Equal("17670", Sql(db, "SELECT Value FROM tblkeyvalues WHERE LocationId='farm1/2' AND Name='BirdsAliveAsHatched'").Single()[0]);
-            Assert.True(Count(db, "tblcategoryreport") > 0, "no cache report");
+            // the cache report of the current batches: birds (a count, no unit) summed per current batch
+            // (House 2 has an active and a planned one), feed per animal of farm1/1 to its precision
+            var current = Sql(db, "SELECT Name, NoHouse, TotalBirds, AvgFeedBird FROM tblcategoryreport WHERE FarmId='farm1' AND SelectBatch=0 AND Ref=0").Single();
+            Assert.Equal(new object[] { "Batch 2", 2, 19425 + 2 * 17670, "148.5 g" }, current);
 
             var tables = new[] { "tbllocations", "tblbatches", "tblapplications", "tblkeyinfos", "tblcategoryreport" };
             var snapshot = tables.Select(t => Count(db, t)).ToArray();
