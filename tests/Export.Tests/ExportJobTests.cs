@@ -69,6 +69,7 @@ namespace Export.Tests
                     svc.RemoveConfig(c.Id);
                 if (mysqlBefore != null)
                     svc.SaveServerSettings("MySql", mysqlBefore);
+                svc.GetAllWASystem().Where(x => x.Url == wa.Url).ToList().ForEach(x => svc.RemoveWASystem(x));
                 if (registered)
                 {
                     // the service answers with a disconnect; dropping the channel before it comes stalls its notifications

@@ -37,8 +37,8 @@ namespace ExportService.Core
             {
                 return false;
             }
-            // finished before the schedule is added again, or the deletion can take the new trigger with it
-            Server.StopSchedule(cfg).Wait();
+            // finished (off the calling context) before the schedule is added again, or the deletion can take the new trigger with it
+            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
             Server.Configs.UpdateConfig(config.Id, config);
             Server.Configs.SaveConfig();
             Server.AddNewSchedule(cfg);
@@ -63,7 +63,7 @@ namespace ExportService.Core
             {
                 return false;
             }
-            Server.StopSchedule(cfg).Wait();
+            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
             Server.Configs.RemoveConfig(configId);
             Server.Configs.SaveConfig();
             Server.RefreshClient();
