@@ -37,8 +37,7 @@ namespace ExportService.Core
             {
                 return false;
             }
-            // finished (off the calling context) before the schedule is added again, or the deletion can take the new trigger with it
-            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
+            Server.StopSchedule(cfg);
             Server.Configs.UpdateConfig(config.Id, config);
             Server.Configs.SaveConfig();
             Server.AddNewSchedule(cfg);
@@ -63,7 +62,7 @@ namespace ExportService.Core
             {
                 return false;
             }
-            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
+            Server.StopSchedule(cfg);
             Server.Configs.RemoveConfig(configId);
             Server.Configs.SaveConfig();
             Server.RefreshClient();
