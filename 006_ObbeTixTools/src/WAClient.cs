@@ -178,6 +178,11 @@ namespace ObbeTix.Tools
                 LastExceptionCode = ex.Status;
                 Log.Warn($"Error query: [{ex.HResult}] {ex.Message}");
             }
+            catch (HttpRequestException ex)
+            {
+                // HttpClient reports a server it cannot reach this way
+                Log.Warn($"Error query: [{ex.HResult}] {ex.Message}");
+            }
             catch (TaskCanceledException ex)
             {
                 Log.Warn($"Query timeout: [{ex.HResult}] {ex.Message} ... task status: {ex.Task?.Status}");
@@ -210,6 +215,10 @@ namespace ObbeTix.Tools
             catch (WebException ex)
             {
                 LastExceptionCode = ex.Status;
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
+            catch (HttpRequestException ex)
+            {
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
             catch (TaskCanceledException ex)

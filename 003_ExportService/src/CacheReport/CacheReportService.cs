@@ -117,7 +117,7 @@ namespace ExportService.CacheReport
                     x.State.Equals("BatchAnimalsArrived")
                 || x.State.Equals("BatchPlanned")
                 || x.State.Equals("BatchStarted"))
-                .OrderBy(y => y.LocationId).OrderByDescending(z => z.AnimalArrival);
+                .OrderBy(y => y.LocationId).ThenByDescending(z => z.AnimalArrival);
             List<BatchData> prevbatch = GetBatchCat(batches, BatchMinDayNo);
             List<BatchData> bps = GetBatchCat(batches, BatchMinDayNo);
             List<LocationData> housedistlist = locationlist.Where(x => x.Type.ToLowerInvariant() == "house").ToList();
@@ -168,6 +168,8 @@ namespace ExportService.CacheReport
                 DateTime sd = new DateTime(reportyear[j], 1, 1, 0, 0, 0);
                 DateTime fd = new DateTime(reportyear[j], 12, 31, 23, 59, 59);
                 var keyef = keyvalues.Where(x => x.Category == "Bio").ToList();
+                // the air cleaning systems (locations) with values in the report year
+                numofweeks[j] = keyef.Where(x => x.KvTimeStamp >= sd && x.KvTimeStamp <= fd).Select(x => x.LocationId).Distinct().Count();
                 string conductivity1 = string.Empty;
                 string conductivity2 = string.Empty;
                         

@@ -101,7 +101,7 @@ namespace ExportService.Core
         /// Stop an current scheduled job
         /// </summary>
         /// <param name="cfg"></param>
-        public async void StopSchedule(Contract.Configuration cfg)
+        public async Task StopSchedule(Contract.Configuration cfg)
         {
             var jk = new Quartz.JobKey(cfg.Id, cfg.RecordType.ToString());
             if (await scheduler.CheckExists(jk))
@@ -523,6 +523,7 @@ namespace ExportService.Core
                         job = JobBuilder.Create<CsvOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
+                            .StoreDurably()
                             .Build();
                         break;
                     case DestinationType.MySQL:
@@ -530,6 +531,7 @@ namespace ExportService.Core
                         job = JobBuilder.Create<DBOutputDLJob>()
                             .WithIdentity(jobKey)
                             .UsingJobData("CfgId", cfg.Id)
+                            .StoreDurably()
                             .Build();
                         break;
                 }

@@ -37,7 +37,8 @@ namespace ExportService.Core
             {
                 return false;
             }
-            Server.StopSchedule(cfg);
+            // finished (off the calling context) before the schedule is added again, or the deletion can take the new trigger with it
+            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
             Server.Configs.UpdateConfig(config.Id, config);
             Server.Configs.SaveConfig();
             Server.AddNewSchedule(cfg);
@@ -62,7 +63,7 @@ namespace ExportService.Core
             {
                 return false;
             }
-            Server.StopSchedule(cfg);
+            System.Threading.Tasks.Task.Run(() => Server.StopSchedule(cfg)).Wait();
             Server.Configs.RemoveConfig(configId);
             Server.Configs.SaveConfig();
             Server.RefreshClient();

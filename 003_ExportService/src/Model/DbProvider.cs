@@ -81,6 +81,12 @@ namespace ExportService.Model
                 return ErrorCode.PasswordNull;
             }
 
+            // The job reports ConnectionFailed from here as its database connection error.
+            if (!TestDbConnection())
+            {
+                ret = ErrorCode.ConnectionFailed;
+            }
+
             return ret;
         }
 
