@@ -469,7 +469,7 @@ namespace Export.Tests
             }
 
             // a WebAccess nobody answers at
-            var closed = $"http://127.0.0.1:{ClosedPort()}/";
+            var closed = $"http://127.0.0.1:{ExportServiceFixture.FreePort()}/";
             Assert.True(svc.AddWASystem(new WASystem { Name = "Gone", Url = closed, Username = wa.User, Password = wa.Password.Encrypt() }));
             try
             {
@@ -485,7 +485,7 @@ namespace Export.Tests
 
             // a database server nobody answers at: MySQL, and SQL Server, which does not run here
             var db = NewDatabase();
-            Assert.True(svc.SaveServerSettings("MySql", new DBSetting { Hostname = "127.0.0.1", Port = ClosedPort().ToString(), Username = "export", Password = "export" }));
+            Assert.True(svc.SaveServerSettings("MySql", new DBSetting { Hostname = "127.0.0.1", Port = ExportServiceFixture.FreePort().ToString(), Username = "export", Password = "export" }));
             Assert.Equal(ExecuteStatus.DBConnectionError, Manual(Add(MySql("nodb", db))).StatusOfLastRun);
             svc.GetServerSettings("SqlServer", out var sqlBefore);
             Assert.True(svc.SaveServerSettings("SqlServer", new DBSetting { Hostname = "127.0.0.1", Username = "sa", Password = "export" }));
@@ -499,15 +499,6 @@ namespace Export.Tests
             {
                 svc.SaveServerSettings("SqlServer", sqlBefore);
             }
-        }
-
-        static int ClosedPort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using ObbeTix.Tools;
 using ObbeTix.Tools2;
 
@@ -40,7 +38,7 @@ namespace Export.Tests
 
             for (var attempt = 0; attempt < 3 && Url == null; attempt++)
             {
-                var port = FreePort();
+                var port = ExportServiceFixture.FreePort();
                 process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {port}")
                 {
                     UseShellExecute = false,
@@ -63,15 +61,6 @@ namespace Export.Tests
             client.SetBaseAddress(Url);
             client.SetAuth(user ?? User, (password ?? Password).ToSecureString());
             return client;
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         void Stop()
