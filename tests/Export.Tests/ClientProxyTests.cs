@@ -28,7 +28,7 @@ namespace Export.Tests
         }
 
         // 002_Export/App.config: netTcpBinding, security None; the notification binding waits a day.
-        private ExportV3ServicesClient NewClient() => new ExportV3ServicesClient(new NetTcpBinding(SecurityMode.None), service.ExportAddress);
+        private ExportV3ServicesClient NewClient() => ExportServiceFixture.Opened(() => new ExportV3ServicesClient(new NetTcpBinding(SecurityMode.None), service.ExportAddress));
 
         private static Configuration NewConfig(string name) => new Configuration
         {
@@ -53,8 +53,7 @@ namespace Export.Tests
             var name = $"client-{Guid.NewGuid():N}";
             try
             {
-                // App.CheckConnectionToService opens the client, the watchdog calls GetVersion
-                client.Open();
+                // App.CheckConnectionToService opens the client (NewClient), the watchdog calls GetVersion
                 Assert.True(client.GetVersion() > 0);
                 // ConfigurationRepository.AddConfig / GetConfigs
                 Assert.True(client.AddConfig(NewConfig(name)));
@@ -139,14 +138,13 @@ namespace Export.Tests
         public void StatusMessageClientIsToldToRefreshAndToDisconnectWhenTheServiceStops()
         {
             var callback = new Callback();
-            var status = new StatusMessageClient(new InstanceContext(callback),
-                new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.FromDays(1) }, service.StatusAddress);
+            // MainWindowViewModel.CheckConnectionToMsgService
+            var status = ExportServiceFixture.Opened(() => new StatusMessageClient(new InstanceContext(callback),
+                new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.FromDays(1) }, service.StatusAddress));
             var client = NewClient();
             var name = $"client-notify-{Guid.NewGuid():N}";
             try
             {
-                // MainWindowViewModel.CheckConnectionToMsgService
-                status.Open();
                 status.RegisterNotification($"client-{Guid.NewGuid():N}");
                 Assert.True(client.AddConfig(NewConfig(name)));
                 var id = client.GetAllConfigs().Single(c => c.Name == name).Id;
