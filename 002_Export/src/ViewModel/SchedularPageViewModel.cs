@@ -95,6 +95,8 @@ namespace Export.ViewModel
 					this.config.SchedulerType = ScheduleType.None;
 				}
                 OnPropertyChanged(nameof(this.IsScheduled));
+				OnPropertyChanged(nameof(this.IsEveryDay));
+				OnPropertyChanged(nameof(this.IsEveryHour));
 				OnPropertyChanged(nameof(this.IsEveryDayEnabled));
 				OnPropertyChanged(nameof(this.IsEveryHourEnabled));
 			}
