@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Configuration;
 using System.Threading;
 using System.Transactions;
 using Export.DataAccess;
@@ -27,8 +29,18 @@ namespace Export.Tests
             this.service = service;
         }
 
-        // 002_Export/App.config: netTcpBinding, security None; the notification binding waits a day.
-        private ExportV3ServicesClient NewClient() => ExportServiceFixture.Opened(() => new ExportV3ServicesClient(new NetTcpBinding(SecurityMode.None), service.ExportAddress));
+        // The netTcpBinding section of 002_Export/App.config (Export.exe.config) by the endpoint's binding name:
+        // Mono cannot look the endpoint up by name in an assembly of WPF types.
+        private static NetTcpBinding ClientBinding(string name)
+        {
+            var file = new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = typeof(ExportV3ServicesClient).Assembly.Location + ".config" };
+            var group = ServiceModelSectionGroup.GetSectionGroup(System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(file, System.Configuration.ConfigurationUserLevel.None));
+            var binding = new NetTcpBinding();
+            group.Bindings.NetTcpBinding.Bindings[name].ApplyConfiguration(binding);
+            return binding;
+        }
+
+        private ExportV3ServicesClient NewClient() => ExportServiceFixture.Opened(() => new ExportV3ServicesClient(ClientBinding("ExportV3Services"), service.ExportAddress));
 
         private static Configuration NewConfig(string name) => new Configuration
         {
@@ -69,6 +81,41 @@ namespace Export.Tests
             {
                 RemoveByName(client, name);
                 client.Abort();
+            }
+        }
+
+        [Fact]
+        public void ClientListsConfigurationsLargerThanTheDefaultMessageSize()
+        {
+            // Eight configurations of 150 key values and 40 locations: about 80 KB in one GetAllConfigs reply
+            var prefix = $"client-large-{Guid.NewGuid():N}-";
+            var binding = ClientBinding("ExportV3Services");
+            var client = ExportServiceFixture.Opened(() => new ExportV3ServicesClient(binding, service.ExportAddress));
+            try
+            {
+                for (int i = 0; i < 8; i++)
+                {
+                    var config = NewConfig(prefix + i);
+                    config.CsvKeyValues.AddRange(Enumerable.Range(0, 149).Select(k => new ExportService.Contract.KeyInfo { Name = $"Keyvalue {k}", Category = "Climate" }));
+                    config.CsvFarmLocation.AddRange(Enumerable.Range(0, 39).Select(l => new WALocation { Id = $"F1/{l}", Name = $"House {l}", Type = LocationType.House }));
+                    Assert.True(client.AddConfig(config));
+                }
+                var configs = client.GetAllConfigs();
+                Assert.Equal(8, configs.Count(c => c.Name.StartsWith(prefix)));
+                // Mono's net.tcp transport reads a reply of any size; .NET's refuses one larger than the
+                // binding's MaxReceivedMessageSize: measure the reply as the binding's encoder writes it.
+                var encoder = binding.CreateBindingElements().Find<MessageEncodingBindingElement>().CreateMessageEncoderFactory().Encoder;
+                var reply = new MemoryStream();
+                encoder.WriteMessage(Message.CreateMessage(encoder.MessageVersion, "GetAllConfigsResponse", configs), reply);
+                Assert.True(reply.Length > 64 * 1024, $"the reply is only {reply.Length} bytes");
+                Assert.True(reply.Length <= binding.MaxReceivedMessageSize, $"App.config admits {binding.MaxReceivedMessageSize} bytes, the reply is {reply.Length}");
+            }
+            finally
+            {
+                client.Abort();
+                var channel = service.CreateChannel();
+                channel.GetAllConfigs().Where(c => c.Name.StartsWith(prefix)).ToList().ForEach(c => channel.RemoveConfig(c.Id));
+                ((ICommunicationObject)channel).Abort();
             }
         }
 
@@ -139,8 +186,7 @@ namespace Export.Tests
         {
             var callback = new Callback();
             // MainWindowViewModel.CheckConnectionToMsgService
-            var status = ExportServiceFixture.Opened(() => new StatusMessageClient(new InstanceContext(callback),
-                new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.FromDays(1) }, service.StatusAddress));
+            var status = ExportServiceFixture.Opened(() => new StatusMessageClient(new InstanceContext(callback), ClientBinding("StatusMessage"), service.StatusAddress));
             var client = NewClient();
             var name = $"client-notify-{Guid.NewGuid():N}";
             try
