@@ -254,10 +254,9 @@ namespace Export.Tests
             Assert.Matches(@"^\d+(\.\d)?$", rows[1][4]);
             Assert.Equal((19900 - 25 * 19).ToString(), rows[1][5]);
             Assert.Equal((17950 - 20 * 14).ToString(), rows[2][5]);
-            // the registered client heard the run and was told to refresh after it
-            var heard = watcher.Since(0).SkipWhile(n => !IsStart(n, cfg)).ToList();
-            Assert.Contains(heard, n => n.Type == NotificationType.Status && n.Message == $"Job: {cfg.Name}, success");
-            Assert.Equal(NotificationType.Refresh, heard.Last().Type);
+            // the registered client heard the run and was told to refresh after it (RunAndWait waited for that
+            // refresh); each notification goes out on its own task, so the run's last status may come after it
+            Assert.True(watcher.WaitFor(0, n => n.SkipWhile(x => !IsStart(x, cfg)).Any(x => x.Type == NotificationType.Status && x.Message == $"Job: {cfg.Name}, success"), TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
