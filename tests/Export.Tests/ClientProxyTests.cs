@@ -89,8 +89,8 @@ namespace Export.Tests
         {
             // Eight configurations of 150 key values and 40 locations: about 80 KB in one GetAllConfigs reply
             var prefix = $"client-large-{Guid.NewGuid():N}-";
-            var binding = ClientBinding("ExportV3Services");
-            var client = ExportServiceFixture.Opened(() => new ExportV3ServicesClient(binding, service.ExportAddress));
+            var client = NewClient();
+            var binding = (NetTcpBinding)client.Endpoint.Binding;
             try
             {
                 for (int i = 0; i < 8; i++)
