@@ -132,7 +132,7 @@ namespace ExportService.Core
                 {
                     { "Forced", ForcedTriggerOption.Manual }
                 };
-                scheduler.TriggerJob(jobKey, data);
+                scheduler.TriggerJob(jobKey, data).Wait();
             }
             else
             {
@@ -152,7 +152,7 @@ namespace ExportService.Core
                     { "RangeStart", from },
                     { "RangeEnd", to }
                 };
-                scheduler.TriggerJob(jobKey, data);
+                scheduler.TriggerJob(jobKey, data).Wait();
             }
             else
             {
@@ -199,10 +199,12 @@ namespace ExportService.Core
             catch (SchedulerException ex)
             {
                 LoggerService.Instance.Error("Failure occured starting the scheduler", ex);
+                throw;
             }
             catch (Exception ex)
             {
                 LoggerService.Instance.Error("Failure occured starting the server", ex);
+                throw;
             }
         }
 
@@ -236,7 +238,14 @@ namespace ExportService.Core
                 foreach (KeyValuePair<string, IStatusMessageCallback> co in notify)
                 {
                     Console.WriteLine(co.Value.ToString());
-                    co.Value.Notify(new Contract.Notification(NotificationType.Disconnect, string.Empty));
+                    try
+                    {
+                        co.Value.Notify(new Contract.Notification(NotificationType.Disconnect, string.Empty));
+                    }
+                    catch (Exception e)
+                    {
+                        LoggerService.Instance.Warn($"Failed to notify client, '{co.Key}'", e);
+                    }
                 }
                 notify.Clear();
             }
@@ -320,10 +329,11 @@ namespace ExportService.Core
             lock (notifyLock)
             {
                 ConcurrentBag<string> clientToRemove = new ConcurrentBag<string>();
+                var clients = new List<KeyValuePair<string, IStatusMessageCallback>>(notify);
 
                 Task.Run(() =>
                 {
-                    foreach (KeyValuePair<string, IStatusMessageCallback> co in notify)
+                    foreach (KeyValuePair<string, IStatusMessageCallback> co in clients)
                     {
                         try
                         {
@@ -350,9 +360,12 @@ namespace ExportService.Core
                     {
                         LoggerService.Instance.Info($"Removing failed clients, count = {clientToRemove.Count}");
                     }
-                    foreach (var key in clientToRemove)
+                    lock (notifyLock)
                     {
-                        notify.Remove(key);
+                        foreach (var key in clientToRemove)
+                        {
+                            notify.Remove(key);
+                        }
                     }
                 });
             }
@@ -636,7 +649,7 @@ namespace ExportService.Core
                 {
                     { "Forced", ForcedTriggerOption.Autogen }
                 };
-                scheduler.TriggerJob(jobKey, data);
+                scheduler.TriggerJob(jobKey, data).Wait();
                 return jobKey;
             }
             else

@@ -459,7 +459,7 @@ namespace ExportService.Infrastructure
                 return false;
             }
 
-            if (!string.IsNullOrWhiteSpace(config.Id) && ContainsConfigWithDuplicateName(config.Name))
+            if (ContainsConfigWithDuplicateName(config.Name))
             {
                 return false;
             }
