@@ -290,6 +290,22 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void StoppingTheServiceDuringAHistoricalDatabaseRunEndsItCleanly()
+        {
+            var cfg = Add(MySql("stop", NewDatabase()));
+            var mark = watcher.Count;
+            var seen = service.Output.Length;
+            svc.ExportHistorical(cfg.Id, DateTime.Today.AddDays(-400), DateTime.Today.AddDays(-1));
+            Assert.True(watcher.WaitFor(mark, n => n.Any(x => x.Message.Contains("starts download")), RunTimeout));
+
+            service.Restart();
+            Connect();
+            var output = service.Output.Substring(seen);
+            Assert.Contains("ExportService stopped.", output);
+            Assert.DoesNotContain("Unhandled", output, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
         public void AppendAddsRowsToOneFileAndCreateNewWritesANewFileEachRun()
         {
             var append = Add(Csv("append", CsvOutputOption.Append));
@@ -481,6 +497,12 @@ namespace Export.Tests
                 svc.GetAllWASystem().Where(x => x.Url == closed).ToList().ForEach(x => svc.RemoveWASystem(x));
             }
             Assert.Empty(Directory.GetFiles(folder, "*.csv"));
+
+            // a database whose keyvalue table has an older layout (no Color column): the values are not stored
+            var old = NewDatabase();
+            Sql(null, $"CREATE DATABASE `{old}`");
+            Sql(old, "CREATE TABLE tblkeyvalues (LocationId NVARCHAR(84) NOT NULL, Name NVARCHAR(84) NOT NULL, Category NVARCHAR(84) NOT NULL, Value NVARCHAR(84), TimeStamp DATETIME)");
+            Assert.Equal(ExecuteStatus.GeneralFailureError, Manual(Add(MySql("oldtable", old))).StatusOfLastRun);
 
             // a database server nobody answers at: MySQL, and SQL Server, which does not run here
             var db = NewDatabase();

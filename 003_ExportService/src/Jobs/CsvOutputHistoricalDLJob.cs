@@ -78,8 +78,8 @@ namespace ExportService.Jobs
                                 var supportsHistorical2 = kv.History;
                                 var missingHistQueryFilter = kv.GetHistoricalQuery(false);
                                 missingHistQueryFilter.MaxSamples = 2; //temporarily set to 2
-                                missingHistQueryFilter.Start = datefrom.Date;                                 
-                                missingHistQueryFilter.End = datefrom.Date + new TimeSpan(23, 59, 59);                                    
+                                missingHistQueryFilter.Start = new DateTimeOffset(datefrom.Date, datefrom.Offset);
+                                missingHistQueryFilter.End = new DateTimeOffset(datefrom.Date, datefrom.Offset) + new TimeSpan(23, 59, 59);
 
                                 lock (missingHistQueryLock)
                                 {

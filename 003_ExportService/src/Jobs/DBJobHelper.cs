@@ -65,7 +65,7 @@ namespace ExportService.Jobs
             }
         }
 
-        public static async void UpdateUnitsPropertyInKeyInfo(DateTime localFireTime, IEnumerable<KeyInfoData> ki, IEnumerable<WAOKeyvalue> kv, ISourceProvider outputProvider = null)
+        public static async Task<ErrorCode> UpdateUnitsPropertyInKeyInfo(DateTime localFireTime, IEnumerable<KeyInfoData> ki, IEnumerable<WAOKeyvalue> kv, ISourceProvider outputProvider = null)
         {
             var kiList = ki.ToList();
             await Task.Run(() => Parallel.ForEach(kiList, (kvi) =>
@@ -87,7 +87,7 @@ namespace ExportService.Jobs
                     LoggerService.Instance.Error(ex.ToString(), 99, nameof(UpdateUnitsPropertyInKeyInfo));
                 }
             }));
-            outputProvider?.AddOrUpdateKeyinfo(kiList);
+            return outputProvider?.AddOrUpdateKeyinfo(kiList) ?? ErrorCode.OK;
         }
     }
 }

@@ -129,6 +129,11 @@ namespace ExportService.Jobs
 
             var currentDatabaseTasks = runningDBTask.ToArray();
             Task.WaitAll(currentDatabaseTasks); // wait for ecach db task to finish, before proceeding to query keyinfo ang keyvalue.
+            if (currentDatabaseTasks.Any(t => !IsStored(t.Result)))
+            {
+                Log.Warn($"Job-main: {CurrentConfig.Name}, storing locations, applications or batches failed!");
+                return WAJobStatus.GenericOutputError;
+            }
 
             Context.CancellationToken.ThrowIfCancellationRequested();
 
@@ -158,7 +163,11 @@ namespace ExportService.Jobs
                 if (!addUnits)
                 {
                     Log.Debug($"Job-main: {CurrentConfig.Name}, adding keyinfos to database");
-                    CurrentProvider.AddOrUpdateKeyinfo(keyinfos);
+                    if (!IsStored(CurrentProvider.AddOrUpdateKeyinfo(keyinfos)))
+                    {
+                        Log.Warn($"Job-main: {CurrentConfig.Name}, storing keyinfos failed!");
+                        return WAJobStatus.GenericOutputError;
+                    }
                 }
             }
 
@@ -199,19 +208,24 @@ namespace ExportService.Jobs
                     }
                     #endregion
 
-                    var formattedKV = groupedKVlist.Select(x => x.ToData());
+                    var formattedKV = (groupedKVlist ?? Enumerable.Empty<WAOKeyvalue>()).Select(x => x.ToData());
 
                     Log.Debug($"Job-main: {CurrentConfig.Name}, adding keyvalues to database");
                     return CurrentProvider.AddOrUpdateKeyvalue(formattedKV);
                 });
             }
 
+            var keyinfosStored = true;
             if (!keyinfoQuery.IsFaulted && !keyvalueQuery.IsFaulted && addUnits)
             {
-                DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, keyvalueQuery.Result, CurrentProvider);
+                keyinfosStored = IsStored(await DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, keyvalueQuery.Result, CurrentProvider));
             }
 
-            await addKVTask;
+            if (!IsStored(await addKVTask) || !keyinfosStored)
+            {
+                Log.Warn($"Job-main: {CurrentConfig.Name}, storing keyinfos or keyvalues failed!");
+                return WAJobStatus.GenericOutputError;
+            }
 
 
             CurrentProvider.Final();
@@ -225,6 +239,8 @@ namespace ExportService.Jobs
             return WAJobStatus.OK;
             #endregion
         }
+
+        static bool IsStored(Model.ErrorCode code) => code == Model.ErrorCode.OK || code == Model.ErrorCode.Inserted;
 
         protected override async Task<WAJobStatus> PostProcessing()
         {

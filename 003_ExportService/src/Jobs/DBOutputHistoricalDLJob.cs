@@ -106,6 +106,7 @@ namespace ExportService.Jobs
 		ConcurrentQueue<IKeyvalueHistoryQueryFilter> histQueryFilters = new ConcurrentQueue<IKeyvalueHistoryQueryFilter>();
 		int totalQueriesForMissingData = 0;
 		bool smartCheckEnqueueFinished = true;
+		Exception downloadFailure;
 		string histMsgHeader = string.Empty;
 		bool downloadColorInformation = false;
 
@@ -178,6 +179,8 @@ namespace ExportService.Jobs
 
 				Log.Info($"{histMsgHeader}, waiting for all upload jobs");
 				uploadThread.Join();
+				Context.CancellationToken.ThrowIfCancellationRequested();
+				if (downloadFailure != null) throw downloadFailure;
 
 				NotifyUI($"Job: {CurrentConfig.Name}, all data has been saved to database");
 			}
@@ -190,6 +193,7 @@ namespace ExportService.Jobs
 			finally
 			{
 				historicalDownloadFinished = true;
+				smartCheckEnqueueFinished = true;
 				if (downloadThread != null && downloadThread.IsAlive)
 				{
 					if (histQueryFilters.Count > 0)
@@ -295,7 +299,7 @@ namespace ExportService.Jobs
 			var doneTasks = 0;
 			while (true)
 			{
-				Context.CancellationToken.ThrowIfCancellationRequested();
+				if (Context.CancellationToken.IsCancellationRequested) break;
 				if (smartCheckEnqueueFinished && histQueryFilters.Count == 0 && tasks.Count == 0) break;
 
 				if (histQueryFilters.Count > 0 && tasks.Count < 50)
@@ -311,7 +315,10 @@ namespace ExportService.Jobs
 				{
 					var taskPos = Task.WaitAny(tasks.ToArray());
 					if (taskPos != -1)
+					{
+						if (tasks[taskPos].IsFaulted) downloadFailure = tasks[taskPos].Exception;
 						tasks.RemoveAt(taskPos);
+					}
 				}
 			}
 
@@ -323,10 +330,10 @@ namespace ExportService.Jobs
 			var count = 0;
 			while (true)
 			{
-				Context.CancellationToken.ThrowIfCancellationRequested();
+				if (Context.CancellationToken.IsCancellationRequested) break;
 				var totalData = waHistory.Count;
 
-				if (historicalDownloadFinished && count == totalData) break;
+				if (historicalDownloadFinished && count >= totalData) break;
 				if (totalData > count)
 				{
 					var dataTakeSize = ((totalData - count) > 100) ? 100 : totalData - count;
@@ -488,7 +495,7 @@ namespace ExportService.Jobs
 			Log.Debug($"{histMsgHeader}, {CurrentConfig.Name}, formatting keyvalues");
 			if (addUnits)
 			{
-				DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, waKeyvalues, CurrentProvider);
+				await DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, waKeyvalues, CurrentProvider);
 			}
 
 			return WAJobStatus.OK;

@@ -62,7 +62,7 @@ namespace ExportService.Jobs
                 CurrentConfig.LastRun = context.FireTimeUtc;
                 if (Forced == ForcedTriggerOption.None)
                 {
-                    CurrentConfig.NextRun = context.NextFireTimeUtc.Value;
+                    CurrentConfig.NextRun = context.NextFireTimeUtc ?? default;
                     Log.Debug($"   Next firing time = { context.NextFireTimeUtc?.LocalDateTime}");
                 }
 
@@ -160,7 +160,7 @@ namespace ExportService.Jobs
                         Log.Info($"Job: {CurrentConfig.Name}, download end time: {DateTime.Now}");
 
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is OperationCanceledException))
                     {
                         output = WAJobStatus.GenericOutputError;
                         Log.Error($"Job: {CurrentConfig.Name}, Unhandled exception downloading and processing data", ex);
@@ -193,7 +193,7 @@ namespace ExportService.Jobs
             {
                 Log.Info($"Job: {context?.JobDetail.Key} cancelled");
 
-                NotifyUI($"Job: {CurrentConfig.Name}, is cancelled");
+                NotifyUI($"Job: {CurrentConfig?.Name}, is cancelled");
 
                 throw new JobExecutionException(ex);
 
@@ -202,7 +202,7 @@ namespace ExportService.Jobs
             {
                 Log.Error($"Job: {context?.JobDetail.Key} ERROR", ex);
 
-                NotifyUIError($"Job: {CurrentConfig.Name}, failed with unknown error");
+                NotifyUIError($"Job: {CurrentConfig?.Name}, failed with unknown error");
 
                 throw new JobExecutionException(ex);
             }
@@ -214,7 +214,7 @@ namespace ExportService.Jobs
 
 
                 var totalDuration = DateTimeOffset.UtcNow - context.FireTimeUtc;
-                Log.Debug($"Job: {CurrentConfig.Name} took {totalDuration.ToString("c")} to complete");
+                Log.Debug($"Job: {CurrentConfig?.Name} took {totalDuration.ToString("c")} to complete");
             }
         }
 
