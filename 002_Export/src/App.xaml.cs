@@ -69,7 +69,7 @@ namespace Export
             object[] attrs = ourAssembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), true);
             string[] argumentsList = Environment.GetCommandLineArgs();
 
-            if (attrs != null)
+            if (attrs.Length > 0)
             {
                 guid = (attrs[0] as System.Runtime.InteropServices.GuidAttribute).Value.ToString();
             }

@@ -89,10 +89,10 @@ namespace Export.Model
                         item.isChecked = IsAllCurrentChildrenChecked(treelist);
                         item.OnPropertyChanged("IsChecked");
                     }
-                    else if ((state == false && item.isChecked == null) || state == null)
+                    else
                     {
-                        // Reached for a null state, or for a false state under a partly checked
-                        // parent. On false, a fully checked or unchecked parent keeps its value.
+                        // Reached for a false or null state: the parent is partly checked while a
+                        // sibling is checked or partly checked, else unchecked.
                         item.isChecked = IsOneChildrenChecked(treelist);
                         item.OnPropertyChanged("IsChecked");
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using ExportService.Contract;
@@ -29,6 +30,7 @@ namespace Export.ViewModel
       private string waitingText; // text under the waiting indicator
 
       private string error;
+      private Dictionary<string, string> errors = new Dictionary<string, string>(); // last error of each property
       private Visibility visible;
       private List<String> outputType;
 
@@ -431,6 +433,8 @@ namespace Export.ViewModel
                }
             }
 
+            this.errors[propertyName] = this.error;
+
             // Ask WPF to fetch data from the view mode again. This lets
             // us display error message, and disable the OK button.
             CommandManager.InvalidateRequerySuggested();
@@ -472,7 +476,7 @@ namespace Export.ViewModel
       internal override bool IsValid()
       {
          bool isValid = false;
-         if (!String.IsNullOrWhiteSpace(ConfigName) && String.IsNullOrWhiteSpace(this.error))
+         if (!String.IsNullOrWhiteSpace(ConfigName) && this.errors.Values.All(String.IsNullOrWhiteSpace))
          {
             //if only it is a csv file
             if (this.OutputType == DestinationType.CSV)

@@ -391,6 +391,11 @@ namespace Export.ViewModel
                             }
                         }
                     }
+                    catch (Exception ex)
+                    {
+                        LoggerService.Instance.Error("Failed to load the key values", ex);
+                        System.Windows.MessageBox.Show(ex.Message, "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                    }
                     finally
                     {
                         Mouse.OverrideCursor = null;

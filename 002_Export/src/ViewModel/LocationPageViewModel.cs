@@ -166,6 +166,11 @@ namespace Export.ViewModel
                             }
                         }
                     }
+                    catch (Exception ex)
+                    {
+                        Export.Services.LoggerService.Instance.Error("Failed to load the locations", ex);
+                        MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    }
                     finally
                     {
                         Mouse.OverrideCursor = null;

@@ -89,6 +89,8 @@ namespace Export.ViewModel
 				if(value == true)
 				{
 					this.config.SchedulerType = ScheduleType.Daily;
+					this.IsEveryDayEnabled = true;
+					this.IsEveryHourEnabled = false;
 				}
 				else
 				{
