@@ -80,7 +80,9 @@ namespace Export.DataAccess
                 // Ids absent from the cache are never sent to the service.
                 if (this.configs.Any(x => x.Id == id))
                 {
-                    return App.ExportSvcClient.RemoveConfig(id);
+                    bool removed = App.ExportSvcClient.RemoveConfig(id);
+                    this.servicestatus = true;
+                    return removed;
                 }
                 return false;
             }

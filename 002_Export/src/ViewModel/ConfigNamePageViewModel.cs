@@ -535,7 +535,7 @@ namespace Export.ViewModel
             }
             else
             {
-               if (this.DatabaseName.Length >= 64)
+               if (this.DatabaseName.Length > 64)
                {
                   message = Export.Properties.Strings.MySQL_DB_InvalidDBNameLength;
                }

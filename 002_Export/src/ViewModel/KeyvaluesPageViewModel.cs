@@ -319,7 +319,7 @@ namespace Export.ViewModel
                             this.SelectedKVs = new ObservableCollection<KeyInfo>();
                         }
 
-                        if (!string.IsNullOrWhiteSpace(selected.Name))
+                        if (!string.IsNullOrWhiteSpace(selected.Name) && !selected.Selected)
                         {
                             int[] handles = v.treeListView1.DataControl.GetSelectedRowHandles();
                             TreeListNode node = v.treeListView1.GetNodeByRowHandle(handles[0]);

@@ -1096,6 +1096,7 @@ namespace Export.ViewModel
 
         public void EndNotify(IAsyncResult result)
         {
+            ((Action<Notification>)((System.Runtime.Remoting.Messaging.AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
         public void NotifyRefresh()

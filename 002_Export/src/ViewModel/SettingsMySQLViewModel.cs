@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Export.Infrastructure;
@@ -151,7 +152,11 @@ namespace Export.ViewModel
       {
           App.MySQLSettings.Hostname = Hostname;
           int num;
-          int.TryParse(Port, out num);
+          if (!int.TryParse(Port, out num))
+          {
+             MessageBox.Show("The port must be a number.", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+             return;
+          }
           App.MySQLSettings.Port = num;
           App.MySQLSettings.Username = Username;
           App.MySQLSettings.Password = Password;
@@ -164,7 +169,7 @@ namespace Export.ViewModel
          NotifyRequestClose();         
       }
 
-      public void TestConnection()
+      public async void TestConnection()
       {
          try
          {
@@ -179,8 +184,8 @@ namespace Export.ViewModel
                Username = this.Username,
                Password = this.Password
             };
-            string error;
-            if (mySqlDB.TestConnection(out error))
+            string error = null;
+            if (await Task.Run(() => mySqlDB.TestConnection(out error)))
             {
                ShowWaitIndicator = false;
                MessageBox.Show(error, "MySQL Connection", MessageBoxButton.OK, MessageBoxImage.Asterisk);

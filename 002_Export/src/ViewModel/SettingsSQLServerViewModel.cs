@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using Export.Infrastructure;
 using Export.Model;
@@ -152,7 +153,7 @@ namespace Export.ViewModel
          NotifyRequestClose();         
       }
 
-      public void TestConnection()
+      public async void TestConnection()
       {
          try
          {
@@ -166,8 +167,8 @@ namespace Export.ViewModel
                Password = this.Password
             };
 
-            string error;
-            if (sqlServerDB.TestConnection(out error))
+            string error = null;
+            if (await Task.Run(() => sqlServerDB.TestConnection(out error)))
                MessageBox.Show(error, "SQL Server Connection", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             else
                MessageBox.Show(error, "Error in Connection to SQL Server DB", MessageBoxButton.OK, MessageBoxImage.Stop);

@@ -331,7 +331,8 @@ namespace Export.ViewModel
             }
             catch (Exception)
             {
-                StatusConnection = String.Empty;
+                StatusConnection = Strings.WAPageViewModel_Offline;
+                errorMessage = Strings.Config_Error_InvalidWAUrl;
             }
             finally
             {

@@ -149,17 +149,18 @@ namespace Export.Views
 
         private void Traystartupchecktick(System.Windows.Forms.MenuItem traymenu)
         {
-            RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-
-            if (App.IsSKOVassembly)
+            using (RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
             {
-                if (startupkey.GetValue("ObbeTix Export") == null) traymenu.Checked = false;
-                else traymenu.Checked = true;
-            }
-            else
-            {
-                if (startupkey.GetValue("MelroLio Export") == null) traymenu.Checked = false;
-                else traymenu.Checked = true;
+                if (App.IsSKOVassembly)
+                {
+                    if (startupkey.GetValue("ObbeTix Export") == null) traymenu.Checked = false;
+                    else traymenu.Checked = true;
+                }
+                else
+                {
+                    if (startupkey.GetValue("MelroLio Export") == null) traymenu.Checked = false;
+                    else traymenu.Checked = true;
+                }
             }
 
         }
@@ -167,17 +168,19 @@ namespace Export.Views
         private void Traystartup_Click(object sender, EventArgs e)
         {
             MenuItem traystartup = (MenuItem)sender;
-            RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-            string value = "\"" + Assembly.GetEntryAssembly().Location + "\" hide";
-            if (App.IsSKOVassembly)
+            using (RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
             {
-                if (startupkey.GetValue("ObbeTix Export") == null) startupkey.SetValue("ObbeTix Export", value);
-                else startupkey.DeleteValue("ObbeTix Export", false);
-            }
-            else
-            {
-                if (startupkey.GetValue("MelroLio Export") == null) startupkey.SetValue("MelroLio Export", value);
-                else startupkey.DeleteValue("MelroLio Export", false);
+                string value = "\"" + Assembly.GetEntryAssembly().Location + "\" hide";
+                if (App.IsSKOVassembly)
+                {
+                    if (startupkey.GetValue("ObbeTix Export") == null) startupkey.SetValue("ObbeTix Export", value);
+                    else startupkey.DeleteValue("ObbeTix Export", false);
+                }
+                else
+                {
+                    if (startupkey.GetValue("MelroLio Export") == null) startupkey.SetValue("MelroLio Export", value);
+                    else startupkey.DeleteValue("MelroLio Export", false);
+                }
             }
             Traystartupchecktick(traystartup);
         }
