@@ -149,39 +149,38 @@ namespace Export.Views
 
         private void Traystartupchecktick(System.Windows.Forms.MenuItem traymenu)
         {
-            using (RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+            RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+
+            if (App.IsSKOVassembly)
             {
-                if (App.IsSKOVassembly)
-                {
-                    if (startupkey.GetValue("ObbeTix Export") == null) traymenu.Checked = false;
-                    else traymenu.Checked = true;
-                }
-                else
-                {
-                    if (startupkey.GetValue("MelroLio Export") == null) traymenu.Checked = false;
-                    else traymenu.Checked = true;
-                }
+                if (startupkey.GetValue("ObbeTix Export") == null) traymenu.Checked = false;
+                else traymenu.Checked = true;
             }
+            else
+            {
+                if (startupkey.GetValue("MelroLio Export") == null) traymenu.Checked = false;
+                else traymenu.Checked = true;
+            }
+            startupkey.Close();
 
         }
 
         private void Traystartup_Click(object sender, EventArgs e)
         {
             MenuItem traystartup = (MenuItem)sender;
-            using (RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+            RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+            string value = "\"" + Assembly.GetEntryAssembly().Location + "\" hide";
+            if (App.IsSKOVassembly)
             {
-                string value = "\"" + Assembly.GetEntryAssembly().Location + "\" hide";
-                if (App.IsSKOVassembly)
-                {
-                    if (startupkey.GetValue("ObbeTix Export") == null) startupkey.SetValue("ObbeTix Export", value);
-                    else startupkey.DeleteValue("ObbeTix Export", false);
-                }
-                else
-                {
-                    if (startupkey.GetValue("MelroLio Export") == null) startupkey.SetValue("MelroLio Export", value);
-                    else startupkey.DeleteValue("MelroLio Export", false);
-                }
+                if (startupkey.GetValue("ObbeTix Export") == null) startupkey.SetValue("ObbeTix Export", value);
+                else startupkey.DeleteValue("ObbeTix Export", false);
             }
+            else
+            {
+                if (startupkey.GetValue("MelroLio Export") == null) startupkey.SetValue("MelroLio Export", value);
+                else startupkey.DeleteValue("MelroLio Export", false);
+            }
+            startupkey.Close();
             Traystartupchecktick(traystartup);
         }
         private void OnExit(object sender, EventArgs e)
