@@ -319,7 +319,7 @@ namespace Export.ViewModel
                             this.SelectedKVs = new ObservableCollection<KeyInfo>();
                         }
 
-                        if (!string.IsNullOrWhiteSpace(selected.Name))
+                        if (!string.IsNullOrWhiteSpace(selected.Name) && !selected.Selected)
                         {
                             int[] handles = v.treeListView1.DataControl.GetSelectedRowHandles();
                             TreeListNode node = v.treeListView1.GetNodeByRowHandle(handles[0]);
@@ -390,6 +390,11 @@ namespace Export.ViewModel
                                 }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggerService.Instance.Error("Failed to load the key values", ex);
+                        System.Windows.MessageBox.Show(ex.Message, "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                     }
                     finally
                     {

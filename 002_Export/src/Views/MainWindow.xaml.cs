@@ -161,6 +161,7 @@ namespace Export.Views
                 if (startupkey.GetValue("MelroLio Export") == null) traymenu.Checked = false;
                 else traymenu.Checked = true;
             }
+            startupkey.Close();
 
         }
 
@@ -179,6 +180,7 @@ namespace Export.Views
                 if (startupkey.GetValue("MelroLio Export") == null) startupkey.SetValue("MelroLio Export", value);
                 else startupkey.DeleteValue("MelroLio Export", false);
             }
+            startupkey.Close();
             Traystartupchecktick(traystartup);
         }
         private void OnExit(object sender, EventArgs e)
