@@ -30,9 +30,8 @@ namespace ObbeTix.Tools2
         /// <returns></returns>
         public static int AsInt(this string value)
         {
-            int result = -1;
-            int.TryParse(value, out result);
-            return result;
+            int result;
+            return int.TryParse(value, out result) ? result : -1;
         }
 
         /// <summary>

@@ -20,6 +20,14 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void AsIntGivesMinusOneForTextThatIsNoNumber()
+        {
+            Assert.Equal(-1, "abc".AsInt());
+            Assert.Equal(-1, ((string)null).AsInt());
+            Assert.Equal(0, "0".AsInt());
+        }
+
+        [Fact]
         public void KeyvalueQueryFilterRepeatsParametersAndJoinsGroups()
         {
             var filter = KeyvalueQueryFilter.ForWA2();
