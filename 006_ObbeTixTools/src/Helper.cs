@@ -66,10 +66,10 @@ namespace ObbeTix.Tools
                     return tkn.Value<object>();
 
                 case JTokenType.Integer:
-                    return tkn.Value<int>();
+                    return tkn.Value<long>();
 
                 case JTokenType.Float:
-                    return tkn.Value<float>();
+                    return tkn.Value<double>();
 
                 case JTokenType.String:
                     return tkn.Value<string>();

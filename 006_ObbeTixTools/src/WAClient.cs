@@ -123,6 +123,12 @@ namespace ObbeTix.Tools
                 LastServerMessage = ex.Message;
                 Log.Warn($"Error query: [{ex.HResult}] {ex.Message}");
             }
+            catch (HttpRequestException ex)
+            {
+                LastExceptionCode = (ex.InnerException as WebException)?.Status ?? WebExceptionStatus.ConnectFailure;
+                LastServerMessage = ex.Message;
+                Log.Warn($"Error query: [{ex.HResult}] {ex.Message}");
+            }
             catch (TaskCanceledException ex)
             {
                 LastServerMessage = ex.Message;
@@ -288,6 +294,10 @@ namespace ObbeTix.Tools
                 LastExceptionCode = ex.Status;
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
+            catch (HttpRequestException ex)
+            {
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
             catch (TaskCanceledException ex)
             {
                 Log.Error($"Query timeout: [{ex.HResult}] {ex.Message} ... task status: {ex.Task?.Status}");
@@ -372,6 +382,10 @@ namespace ObbeTix.Tools
                 LastExceptionCode = ex.Status;
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
+            catch (HttpRequestException ex)
+            {
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
             catch (TaskCanceledException ex)
             {
                 Log.Error($"Query timeout: [{ex.HResult}] {ex.Message} ... task status: {ex.Task?.Status}");
@@ -434,6 +448,10 @@ namespace ObbeTix.Tools
             catch (WebException ex)
             {
                 LastExceptionCode = ex.Status;
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
+            catch (HttpRequestException ex)
+            {
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
             catch (TaskCanceledException ex)
@@ -529,6 +547,10 @@ namespace ObbeTix.Tools
             catch (WebException ex)
             {
                 LastExceptionCode = ex.Status;
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
+            catch (HttpRequestException ex)
+            {
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
             catch (TaskCanceledException ex)
@@ -633,6 +655,10 @@ namespace ObbeTix.Tools
             catch (WebException ex)
             {
                 LastExceptionCode = ex.Status;
+                Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
+            }
+            catch (HttpRequestException ex)
+            {
                 Log.Error($"Error query: [{ex.HResult}] {ex.Message}");
             }
             catch (TaskCanceledException ex)

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using ExportService.Contract;
+using Newtonsoft.Json.Linq;
+using ObbeTix.Tools;
 using ObbeTix.Tools.QueryFilters;
 using ObbeTix.Tools2;
 using Xunit;
@@ -28,6 +30,12 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void ToNetObjectKeepsLargeIntegers()
+        {
+            Assert.Equal(1700000000000L, JToken.Parse("1700000000000").ToNetObject());
+        }
+
+        [Fact]
         public void KeyvalueQueryFilterRepeatsParametersAndJoinsGroups()
         {
             var filter = KeyvalueQueryFilter.ForWA2();
@@ -40,7 +48,8 @@ namespace Export.Tests
 
             var wa1 = KeyvalueQueryFilter.ForWA1();
             wa1.Category.Add("Climate");
-            Assert.Equal("?category=Climate", wa1.ToString());
+            wa1.Name.Add("Feed & Water");
+            Assert.Equal("?category=Climate&name=Feed+%26+Water", wa1.ToString());
         }
 
         [Fact]
@@ -56,6 +65,10 @@ namespace Export.Tests
             var wa1 = new KeyvalueHistoryQueryWA1Filter("wa/1/keyvalues") { Location = "F", Category = "C", Name = "N", End = start, MaxSamples = -5 };
             Assert.Equal("wa/1/keyvalues?location=F&category=C&name=N&historystart=2024-01-08T00:00:00%2B01:00&historyend=2024-01-15T00:00:00%2B01:00&historysamples=5",
                 wa1.ToString());
+
+            wa1.Category = "Feed & Water";
+            wa1.Name = "A+B#1";
+            Assert.StartsWith("wa/1/keyvalues?location=F&category=Feed+%26+Water&name=A%2BB%231&", wa1.ToString());
         }
 
         [Fact]

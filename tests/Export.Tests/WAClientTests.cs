@@ -35,6 +35,19 @@ namespace Export.Tests
         }
 
         [Fact]
+        public async Task UnreachableHostGivesFalseWithConnectFailure()
+        {
+            using (var client = new WAClient())
+            {
+                client.SetBaseAddress($"http://localhost:{ExportServiceFixture.FreePort()}/");
+                Assert.False(await client.TestConnectionAsync());
+                Assert.Equal(WebExceptionStatus.ConnectFailure, client.LastExceptionCode);
+                Assert.False(await client.QueryInfoAsync());
+                Assert.Null(await client.GetLocationsAsync());
+            }
+        }
+
+        [Fact]
         public async Task WrongPasswordFailsWithUnauthorized()
         {
             using (var client = wa.NewClient(wa.User, "wrong"))

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Text;
 
 namespace ObbeTix.Tools.QueryFilters
@@ -77,13 +78,13 @@ namespace ObbeTix.Tools.QueryFilters
             }
 
             var query = new StringBuilder();
-            // Location, Category and Name go in without URL encoding, and a null gives an empty
+            // Location, Category and Name go in URL-encoded, and a null gives an empty
             // value, e.g. wa/1/keyvalues?location=&category=...&historysamples=100.
             query.AppendFormat("{0}?location={1}&category={2}&name={3}&{4}={5}&{6}={7}&{8}={9}",
                 Path,
-                Location,
-                Category,
-                Name,
+                WebUtility.UrlEncode(Location),
+                WebUtility.UrlEncode(Category),
+                WebUtility.UrlEncode(Name),
                 StartQuery,
                 start.ToString("yyyy-MM-ddTHH\\:mm\\:sszzz").Replace("+", "%2B"),
                 EndQuery,

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text;
 using System.Collections.Generic;
 
@@ -24,7 +25,7 @@ namespace ObbeTix.Tools.QueryFilters
 
         /// <summary>
         /// Each entry repeats its parameter, e.g. Locations {"a","b"} gives
-        /// location=a&amp;location=b. Values are not URL-encoded.
+        /// location=a&amp;location=b. Values are URL-encoded.
         /// </summary>
         public List<string> Locations { get; } = new List<string>();
 
@@ -57,7 +58,7 @@ namespace ObbeTix.Tools.QueryFilters
             {
                 foreach (string location in Locations)
                 {
-                    query.AppendFormat("{0}={1}&", locationQuery, location);
+                    query.AppendFormat("{0}={1}&", locationQuery, WebUtility.UrlEncode(location));
                 }
                 // Drops the trailing '&' left by the loop.
                 query.Remove(query.Length - 1, 1);
@@ -72,7 +73,7 @@ namespace ObbeTix.Tools.QueryFilters
 
                 foreach (string category in Category)
                 {
-                    query.AppendFormat("{0}={1}&", categoryQuery, category);
+                    query.AppendFormat("{0}={1}&", categoryQuery, WebUtility.UrlEncode(category));
                 }
                 query.Remove(query.Length - 1, 1);
             }
@@ -84,7 +85,7 @@ namespace ObbeTix.Tools.QueryFilters
 
                 foreach (string name in Name)
                 {
-                    query.AppendFormat("{0}={1}&", nameQuery, name);
+                    query.AppendFormat("{0}={1}&", nameQuery, WebUtility.UrlEncode(name));
                 }
                 query.Remove(query.Length - 1, 1);
             }

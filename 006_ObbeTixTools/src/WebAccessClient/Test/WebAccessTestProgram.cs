@@ -72,6 +72,12 @@ namespace WebAccessClient.Test
       List<WAOLocation>  locationQuery = await client.GetLocationsAsync();
       List<WAOBatch> batches = await client.GetBatchesAsync(null);
 
+      if(locationQuery == null || batches == null)
+      {
+        Console.WriteLine("Query failed: [{0}] {1}", client.LastStatusCode, client.LastServerMessage);
+        return;
+      }
+
       Console.WriteLine("Locations: {0}", locationQuery.Count);
       Console.WriteLine("Batches  : {0}", batches.Count);
 
@@ -192,7 +198,7 @@ namespace WebAccessClient.Test
         var hist = await client.GetKeyvaluesHistoryAsync(filterWa1);
         Console.WriteLine(" .... elapsed: {0}", watch.Elapsed.ToString());
         DateTimeOffset qStart = hist.Timestamps.First();
-        TimeSpan startDiff = qStart.Subtract(filterWa1.Start.Value.DateTime);
+        TimeSpan startDiff = qStart.Subtract(filterWa1.Start.Value);
 
         Console.WriteLine("Start time diff: {0}", startDiff.ToString());
 
@@ -216,7 +222,7 @@ namespace WebAccessClient.Test
         var hist2 = await client.GetKeyvaluesHistoryAsync(filterWa2);
         Console.WriteLine(" .... elapsed: {0}", watch.Elapsed.ToString());
         DateTimeOffset qStart = hist2.Timestamps.First();
-        TimeSpan startDiff = qStart.Subtract(filterWa2.Start.Value.DateTime);
+        TimeSpan startDiff = qStart.Subtract(filterWa2.Start.Value);
 
         Console.WriteLine("Start time diff: {0}", startDiff.ToString());
 
@@ -253,7 +259,13 @@ namespace WebAccessClient.Test
         tasks[n++] = result;
       }
 
-      Task.WaitAll(tasks);
+      try
+      {
+        Task.WaitAll(tasks);
+      }
+      catch(AggregateException)
+      {
+      }
 
       Console.WriteLine(" .... elapsed: {0}", watch.Elapsed.ToString());
 
