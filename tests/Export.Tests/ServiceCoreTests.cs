@@ -74,6 +74,38 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void CsvRowNamesItsOwnHouseAndTakesTheLatestValueOfAnyDay()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "csv-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var cfg = CsvConfig("Latest", folder, CsvOutputOption.CreateNew);
+                cfg.CsvFarmLocation.Add(new WALocation { Id = "F1.h1", Name = "House 1", Type = LocationType.House });
+                cfg.CsvFarmLocation.Add(new WALocation { Id = "F1.h10", Name = "House 10", Type = LocationType.House });
+                cfg.CsvFarmLocation.Add(new WALocation { Id = "F1.h10.s1", Name = "Section 1", Type = LocationType.Section });
+                var csv = new CsvProvider(cfg, ";");
+                csv.Begin();
+                csv.AddOrUpdateKeyvalue(new[] { new KeyValueData { LocationId = "F1.h10.s1", Category = "Climate", Name = "Temp", Value = "21", TimeStamp = DateTimeOffset.Now.AddDays(-1) } });
+                Assert.True(csv.Final());
+                Assert.EndsWith(";\"F1.h10.s1\";\"Farm 1-House 10-Section 1\";\"21\"", File.ReadAllLines(Directory.GetFiles(folder, "Latest_*").Single()).Last());
+
+                // no values at all: the rows are still written, with empty values
+                var empty = new CsvProvider(CsvConfig("Empty", folder, CsvOutputOption.CreateNew), ";");
+                empty.Begin();
+                Assert.True(empty.Final());
+                Assert.True(empty.Final(true, DateTimeOffset.Now.Date, DateTimeOffset.Now.Date));
+                var lines = File.ReadAllLines(Directory.GetFiles(folder, "Empty_*").Single());
+                Assert.Equal(3, lines.Length);
+                Assert.All(lines.Skip(1), l => Assert.EndsWith(";\"F1\";\"Farm 1\";\"\"", l));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ConvertToZoneKeepsClockTimeAndTakesTheZonesOffset()
         {
             var winter = new DateTimeOffset(2024, 1, 15, 10, 0, 0, TimeSpan.Zero);

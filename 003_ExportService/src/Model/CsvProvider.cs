@@ -160,6 +160,7 @@ namespace ExportService.Model
 				return;
 			}
 			var farmName = locationList.FirstOrDefault(x => x.LocationId == farmId)?.Name;
+			var separator = currentLocation.LocationId[farmId.Length];
 
 
 			switch (currentLocation.Type.ToLowerInvariant())
@@ -169,12 +170,12 @@ namespace ExportService.Model
 					break;
 				case "section":
 				case "climatezone":
-					var houseName = locationList.FirstOrDefault(x => x.Type.ToLowerInvariant() == "house" && currentLocation.LocationId.StartsWith(x.LocationId))?.Name;
+					var houseName = locationList.FirstOrDefault(x => x.Type.ToLowerInvariant() == "house" && currentLocation.LocationId.StartsWith(x.LocationId + separator))?.Name;
 					name = farmName + "-" + houseName + "-" + currentLocation.Name;
 					break;
 				case "pen":
-					var hName = locationList.SingleOrDefault(x => x.Type.ToLowerInvariant() == "house" && currentLocation.LocationId.StartsWith(x.LocationId))?.Name;
-					var sName = locationList.SingleOrDefault(x => x.Type.ToLowerInvariant() == "section" && currentLocation.LocationId.StartsWith(x.LocationId))?.Name;
+					var hName = locationList.SingleOrDefault(x => x.Type.ToLowerInvariant() == "house" && currentLocation.LocationId.StartsWith(x.LocationId + separator))?.Name;
+					var sName = locationList.SingleOrDefault(x => x.Type.ToLowerInvariant() == "section" && currentLocation.LocationId.StartsWith(x.LocationId + separator))?.Name;
 					name = farmName + "-" + hName + "-" + sName + "-" + currentLocation.Name;
 					break;
 				default:
@@ -250,28 +251,28 @@ namespace ExportService.Model
 
 				if (!isHistorical)
 				{
-					DateTimeOffset latest = mKeyvalues.Max(x => x.TimeStamp);
+					DateTimeOffset latest = mKeyvalues.Count > 0 ? mKeyvalues.Max(x => x.TimeStamp) : historicalDate;
 					dateTime = latest.ToString("yyyy-MM-dd HH\\:mm\\:ss");
 					timeZone = latest.ToString("zzz");
 				}
 				else
 				{
 					dateTime = historicalDate.ToString("yyyy-MM-dd HH\\:mm\\:ss");
-					timeZone = mKeyvalues.FirstOrDefault().TimeStamp.ToString("zzz");
+					timeZone = (mKeyvalues.FirstOrDefault()?.TimeStamp ?? historicalDate).ToString("zzz");
 				}
-				commonRow = $"\"{dateTime}\"{listSeparator}\"{timeZone}\"{listSeparator}\"{location.Id}\"{listSeparator}\"{desc}\"";
+				commonRow = $"\"{dateTime}\"{listSeparator}\"{timeZone}\"{listSeparator}\"{location.Id}\"{listSeparator}\"{desc.Replace("\"", "\"\"")}\"";
 				var kvRow = new StringBuilder();
 				foreach (var kvInfo in mConfig.CsvKeyValues)
 				{
 					var keyvalue = mKeyvalues
-						.Where(x => x.LocationId == location.Id && x.Category == kvInfo.Category && x.Name == kvInfo.Name && x.TimeStamp.Date == historicalDate.Date)
+						.Where(x => x.LocationId == location.Id && x.Category == kvInfo.Category && x.Name == kvInfo.Name && (!isHistorical || x.TimeStamp.Date == historicalDate.Date))
 						.OrderByDescending(y => y.TimeStamp)
 						.FirstOrDefault();
 					if (keyvalue != null && !string.IsNullOrEmpty(keyvalue.Value))
 					{
 						kvRow.Append(listSeparator);
 						kvRow.Append("\""); 
-						kvRow.Append(keyvalue.Value);
+						kvRow.Append(keyvalue.Value.Replace("\"", "\"\""));
 						kvRow.Append("\"");
 					}
 					else
