@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using ExportService.CacheReport;
 using ExportService.Contract;
 using ExportService.Data;
 using ExportService.Model;
@@ -10,7 +11,7 @@ namespace Export.Tests
 {
     /// <summary>
     /// Rules the export jobs rest on, against MariaDB and the file system without the service:
-    /// database upsert versus insert, and the rows of a historical CSV.
+    /// database upsert versus insert, the breeder cache report, and the rows of a historical CSV.
     /// </summary>
     public class ExportRuleTests
     {
@@ -34,6 +35,11 @@ namespace Export.Tests
                 provider.AddOrUpdateBatch(new[] { Batch("BatchStarted") });
                 provider.AddOrUpdateBatch(new[] { Batch("BatchFinished") });
                 Assert.Equal(new[] { "BatchFinished" }, ExportJobTests.Sql(db, "SELECT State FROM tblbatches").Select(r => (string)r[0]));
+
+                LocationData Loc(string id, string type) => new LocationData { LocationId = id, Name = id, Type = type, ParentId = "F", CreatedDate = t.DateTime };
+                provider.AddOrUpdateLocation(new[] { Loc("F", "Farm"), Loc("F.h1", "House"), Loc("F.h10", "House") });
+                provider.AddOrUpdateLocation(new[] { Loc("F.h1", "House") });
+                Assert.Equal(new[] { "F", "F.h1", "F.h10" }, ExportJobTests.Sql(db, "SELECT LocationId FROM tbllocations ORDER BY LocationId").Select(r => (string)r[0]));
             }
             finally
             {
@@ -43,6 +49,31 @@ namespace Export.Tests
             var closed = new MySQLProvider(db, new DBSetting { Hostname = "127.0.0.1", Port = "1", Username = "export", Password = "export" });
             Assert.Equal(ErrorCode.ConnectionFailed, closed.Validate());
             Assert.Equal(ErrorCode.PasswordNull, new MySQLProvider(db, new DBSetting { Hostname = "127.0.0.1", Port = "3306", Username = "export" }).Validate());
+        }
+
+        [Fact]
+        public void BreederCacheReportTakesTheLatestFinishedBatchOfEachHouse()
+        {
+            var db = "exportrule_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var provider = new MySQLProvider(db, new DBSetting { Hostname = "127.0.0.1", Port = "3306", Username = "export", Password = "export" });
+            try
+            {
+                Assert.True(provider.Begin());
+                var now = DateTimeOffset.Now;
+                provider.AddOrUpdateLocation(new[] { new LocationData { LocationId = "F", Type = "Farm" }, new LocationData { LocationId = "F.h1", Type = "House", ParentId = "F" } });
+                provider.AddOrUpdateApplication(new[] { new ApplicationData { Name = "Breeder", Type = "Breeder", LocationId = "F.h1" } });
+                BatchData Finished(string id, int dayNo, int endDaysAgo) => new BatchData { BatchId = id, Name = id, LocationId = "F.h1", State = "BatchFinished", DayNo = dayNo, AnimalArrival = now.AddDays(-endDaysAgo - dayNo), GenerationTime = now, FinishTime = now.AddDays(-endDaysAgo), TimeStamp = now.AddDays(-endDaysAgo - dayNo).DateTime };
+                provider.AddOrUpdateBatch(new[] { Finished("b1", 40, 100), Finished("b2", 20, 10) });
+                Assert.Equal(2, provider.GetAllBatches().Count);
+
+                new CacheReportService(provider, "F").ExecuteCacheReport();
+                // the previous batch is the latest finished one (20 days), the one before it the older (40 days)
+                Assert.Equal(new[] { 20, 40 }, ExportJobTests.Sql(db, "SELECT AvgLastDay FROM tblcategorybreederreport WHERE Ref=0 ORDER BY SelectBatch").Select(r => Convert.ToInt32(r[0])));
+            }
+            finally
+            {
+                ExportJobTests.Sql(null, $"DROP DATABASE IF EXISTS `{db}`");
+            }
         }
 
         [Fact]

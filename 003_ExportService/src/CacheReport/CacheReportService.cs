@@ -401,7 +401,7 @@ namespace ExportService.CacheReport
                 }
                 if (key12 != null)
                 {
-                    bAF2 = GetAllHouseKYonBatch_FL(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    bAF2 = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key4 != null)
                 {
@@ -470,14 +470,14 @@ namespace ExportService.CacheReport
 
                 CategoryReportData tr13 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no,
                     bl[0].TimeStamp.Date, bl[0].Name,
-                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(bl),
+                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches),
                     ivyF, ivyM, bAF, cAF, wAF, bAM, wAM2,
                     cAM2, fpaF2, wpaF, wpaM);
                 reportdata.Add(tr13);
 
                 CategoryReportData tr14 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes,
                     bl[0].TimeStamp.Date, bl[0].Name,
-                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(bl),
+                    ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches),
                     ivyF, ivyM, bAF2, cAF2, wAF2, wAM, cAM,
                     fpaF, fpaM, wpaF2, wpaM2);
                 reportdata.Add(tr14);
@@ -760,7 +760,7 @@ namespace ExportService.CacheReport
 
             while (firstdate.Date <= fd.Date)
             {
-                firstvalid = kls.Where(s => s.TimeStamp.Date == firstdate.Date).OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
+                firstvalid = kls.Where(s => s.KvTimeStamp.Date == firstdate.Date).OrderByDescending(s => s.KvTimeStamp).FirstOrDefault();
                 // Skip invalid number
                 double skipinginvalid = 0;
                 if (firstvalid != null)
@@ -787,7 +787,7 @@ namespace ExportService.CacheReport
                 {
                     if (Double.TryParse(firstvalid.Value, NumberStyles.AllowDecimalPoint, provider, out firstnumeric))
                     {
-                        TimeSpan ts = lastvalid.TimeStamp - firstvalid.TimeStamp;
+                        TimeSpan ts = lastvalid.KvTimeStamp - firstvalid.KvTimeStamp;
                         double fitout = 0;
                         if (fct == KeyInformationData.FLCalcType.Difference)
                             fitout = lastnumeric - firstnumeric;

@@ -578,19 +578,16 @@ namespace ExportService.Model
                         try
                         {
                             cmd.Connection = con;
-                            // The match is by prefix, so a location's own row and every row whose
-                            // id starts with it are removed. For example, LocationId "F1" becomes
-                            // the pattern "F1%", which removes "F1", "F1-H2" and also "F10". A '%'
-                            // or '_' inside an id also acts as a wildcard here.
-                            cmd.CommandText = "DELETE FROM tbllocations WHERE locationid LIKE @location;";
+                            // Only a location's own row is removed; other locations, also those
+                            // whose id starts with it ("F10" for "F1"), keep their rows.
+                            cmd.CommandText = "DELETE FROM tbllocations WHERE locationid = @location;";
 
                             // All deletions finish before the first insert. A location that
-                            // appears in the list is rebuilt from the list alone, and child rows
-                            // that match its prefix are not kept unless they are in the list too.
+                            // appears in the list is rebuilt from the list alone.
                             foreach (var location in locations)
                             {
                                 cmd.Parameters.Clear();
-                                AddCommandParameter(cmd, "@location", location.LocationId + "%");
+                                AddCommandParameter(cmd, "@location", location.LocationId);
                                 cmd.ExecuteNonQuery();
                             }
 
@@ -665,6 +662,7 @@ namespace ExportService.Model
                         try
                         {
                             cmd.CommandText = sql;
+                            AddCommandParameter(cmd, "@location", "%");
                             cmd.Connection = con;
 
                             IDataReader reader = cmd.ExecuteReader();
@@ -1850,6 +1848,7 @@ namespace ExportService.Model
                             }
                             catch (Exception ex)
                             {
+                                success = false;
                                 LoggerService.Instance.Error(string.Format("Create index for keyinfo table SQL query failed. Count={0}", (retries + 1)), ex);
                                 Thread.Sleep(1000);
                             }

@@ -12,12 +12,12 @@ namespace ExportService.Model
         protected override string DBExistQuery => "SELECT COUNT(*) FROM INFORMATION_SCHEMA.SCHEMATA WHERE SCHEMA_NAME = @database";
 
         /// <summary>
-        /// Counts one row per indexed column of any index on the table, so a primary key alone
-        /// makes the result nonzero.
+        /// Counts one row per indexed column of idx_keyvalues, so only that index makes the result
+        /// nonzero.
         /// </summary>
-        protected override string KeyvalueIndexQuery => $"SELECT COUNT(*) FROM information_schema.statistics " + $"WHERE table_schema='{DBName}' AND table_name='tblkeyvalues'";
+        protected override string KeyvalueIndexQuery => $"SELECT COUNT(*) FROM information_schema.statistics " + $"WHERE table_schema='{DBName}' AND table_name='tblkeyvalues' AND index_name='idx_keyvalues'";
 
-        protected override string KeyinfoIndexQuery => $"SELECT COUNT(*) FROM information_schema.statistics " + $"WHERE table_schema='{DBName}' AND table_name='tblkeyinfos'";
+        protected override string KeyinfoIndexQuery => $"SELECT COUNT(*) FROM information_schema.statistics " + $"WHERE table_schema='{DBName}' AND table_name='tblkeyinfos' AND index_name='idx_keyinfos'";
 
         protected override string CreateDatabaseQuery => $"CREATE DATABASE IF NOT EXISTS `{DBName}`";
 
