@@ -73,7 +73,7 @@ namespace ExportService.Extensions
             {
                 if (DateTimeOffset.TryParse(waoObject.AnimalArrival, CultureInfo.InvariantCulture, DateTimeStyles.None, out animalArrivalDate) == false)
                 {
-                    DateTimeOffset.TryParse(waoObject.AnimalArrival, CultureInfo.CurrentUICulture, DateTimeStyles.None, out animalArrivalDate);
+                    DateTimeOffset.TryParse(waoObject.AnimalArrival, CultureInfo.CurrentCulture, DateTimeStyles.None, out animalArrivalDate);
                 }
             }
             else
@@ -86,7 +86,7 @@ namespace ExportService.Extensions
             {
                 if (DateTimeOffset.TryParse(waoObject.EndTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out finishTime) == false)
                 {
-                    DateTimeOffset.TryParse(waoObject.EndTime, CultureInfo.CurrentUICulture, DateTimeStyles.None, out finishTime);
+                    DateTimeOffset.TryParse(waoObject.EndTime, CultureInfo.CurrentCulture, DateTimeStyles.None, out finishTime);
                 }
             }
             else
@@ -99,7 +99,7 @@ namespace ExportService.Extensions
             {
                 if (DateTimeOffset.TryParse(waoObject.GenTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out generationTime) == false)
                 {
-                    DateTimeOffset.TryParse(waoObject.GenTime, CultureInfo.CurrentUICulture, DateTimeStyles.None, out generationTime);
+                    DateTimeOffset.TryParse(waoObject.GenTime, CultureInfo.CurrentCulture, DateTimeStyles.None, out generationTime);
                 }
             }
             else
@@ -112,7 +112,7 @@ namespace ExportService.Extensions
             {
                 if (DateTimeOffset.TryParse(waoObject.StartTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out timeStamp) == false)
                 {
-                    DateTimeOffset.TryParse(waoObject.StartTime, CultureInfo.CurrentUICulture, DateTimeStyles.None, out timeStamp);
+                    DateTimeOffset.TryParse(waoObject.StartTime, CultureInfo.CurrentCulture, DateTimeStyles.None, out timeStamp);
                 }
             }
             else

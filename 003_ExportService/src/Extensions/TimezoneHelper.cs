@@ -142,8 +142,9 @@ namespace ExportService.Extensions
 
             dayOffset = 0;
 
-            int h = localTime.Hours - tzLocal.BaseUtcOffset.Hours;
-            int m = localTime.Minutes - tzLocal.BaseUtcOffset.Minutes;
+            TimeSpan localUtc = tzLocal.GetUtcOffset(DateTime.UtcNow);
+            int h = localTime.Hours - localUtc.Hours;
+            int m = localTime.Minutes - localUtc.Minutes;
 
             if (m >= 60)
             {
