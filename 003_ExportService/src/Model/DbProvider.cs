@@ -578,16 +578,19 @@ namespace ExportService.Model
                         try
                         {
                             cmd.Connection = con;
-                            // Only a location's own row is removed; other locations, also those
-                            // whose id starts with it ("F10" for "F1"), keep their rows.
-                            cmd.CommandText = "DELETE FROM tbllocations WHERE locationid = @location;";
+                            // A location's own row and the rows of its children ("F1/2" for "F1")
+                            // are removed; other locations whose id merely starts with it ("F10")
+                            // keep their rows.
+                            cmd.CommandText = "DELETE FROM tbllocations WHERE locationid = @location OR locationid LIKE @children;";
 
                             // All deletions finish before the first insert. A location that
-                            // appears in the list is rebuilt from the list alone.
+                            // appears in the list is rebuilt from the list alone, and its child rows
+                            // are not kept unless they are in the list too.
                             foreach (var location in locations)
                             {
                                 cmd.Parameters.Clear();
                                 AddCommandParameter(cmd, "@location", location.LocationId);
+                                AddCommandParameter(cmd, "@children", location.LocationId + "/%");
                                 cmd.ExecuteNonQuery();
                             }
 
