@@ -65,6 +65,11 @@ namespace ExportService.Jobs
             }
         }
 
+        /// <summary>
+        /// Whether an output provider's result means the data was stored.
+        /// </summary>
+        public static bool IsStored(ErrorCode code) => code == ErrorCode.OK || code == ErrorCode.Inserted;
+
         public static async Task<ErrorCode> UpdateUnitsPropertyInKeyInfo(DateTime localFireTime, IEnumerable<KeyInfoData> ki, IEnumerable<WAOKeyvalue> kv, ISourceProvider outputProvider = null)
         {
             var kiList = ki.ToList();

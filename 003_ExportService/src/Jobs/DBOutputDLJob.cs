@@ -129,7 +129,7 @@ namespace ExportService.Jobs
 
             var currentDatabaseTasks = runningDBTask.ToArray();
             Task.WaitAll(currentDatabaseTasks); // wait for ecach db task to finish, before proceeding to query keyinfo ang keyvalue.
-            if (currentDatabaseTasks.Any(t => !IsStored(t.Result)))
+            if (currentDatabaseTasks.Any(t => !DBJobHelper.IsStored(t.Result)))
             {
                 Log.Warn($"Job-main: {CurrentConfig.Name}, storing locations, applications or batches failed!");
                 return WAJobStatus.GenericOutputError;
@@ -139,6 +139,7 @@ namespace ExportService.Jobs
 
 
             var addUnits = false;
+            var keyinfosStored = true;
             IEnumerable<KeyInfoData> keyinfos = null;
             await keyinfoQuery;
             Context.CancellationToken.ThrowIfCancellationRequested();
@@ -163,11 +164,7 @@ namespace ExportService.Jobs
                 if (!addUnits)
                 {
                     Log.Debug($"Job-main: {CurrentConfig.Name}, adding keyinfos to database");
-                    if (!IsStored(CurrentProvider.AddOrUpdateKeyinfo(keyinfos)))
-                    {
-                        Log.Warn($"Job-main: {CurrentConfig.Name}, storing keyinfos failed!");
-                        return WAJobStatus.GenericOutputError;
-                    }
+                    keyinfosStored = DBJobHelper.IsStored(CurrentProvider.AddOrUpdateKeyinfo(keyinfos));
                 }
             }
 
@@ -215,13 +212,12 @@ namespace ExportService.Jobs
                 });
             }
 
-            var keyinfosStored = true;
             if (!keyinfoQuery.IsFaulted && !keyvalueQuery.IsFaulted && addUnits)
             {
-                keyinfosStored = IsStored(await DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, keyvalueQuery.Result, CurrentProvider));
+                keyinfosStored = DBJobHelper.IsStored(await DBJobHelper.UpdateUnitsPropertyInKeyInfo(localFireDT, keyinfos, keyvalueQuery.Result, CurrentProvider));
             }
 
-            if (!IsStored(await addKVTask) || !keyinfosStored)
+            if (!DBJobHelper.IsStored(await addKVTask) || !keyinfosStored)
             {
                 Log.Warn($"Job-main: {CurrentConfig.Name}, storing keyinfos or keyvalues failed!");
                 return WAJobStatus.GenericOutputError;
@@ -239,8 +235,6 @@ namespace ExportService.Jobs
             return WAJobStatus.OK;
             #endregion
         }
-
-        static bool IsStored(Model.ErrorCode code) => code == Model.ErrorCode.OK || code == Model.ErrorCode.Inserted;
 
         protected override async Task<WAJobStatus> PostProcessing()
         {

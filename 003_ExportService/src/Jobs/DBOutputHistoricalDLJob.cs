@@ -356,7 +356,7 @@ namespace ExportService.Jobs
 				ErrorCode errorCode = CurrentProvider.AddOrUpdateKeyvalue(tuple);
 				string keyName = tuple.First().Name;
 				string locName = tuple.First().LocationId;
-				if (errorCode != ErrorCode.OK && errorCode != ErrorCode.Inserted)
+				if (!DBJobHelper.IsStored(errorCode))
 				{
 					Log.Warn($"History upload FAILED for {keyName} {index+1}/{total} {locName}");
 				}
