@@ -193,12 +193,15 @@ namespace Export.Tests
             registered = true;
         }
 
-        /// <summary>Starts a run and waits for its end: the job's start message, then the refresh after it.</summary>
-        Configuration RunAndWait(Configuration cfg, Action start)
+        /// <summary>Starts a run and waits for its end: the job's start message, then the refresh after it. Each notification
+        /// goes out on its own task, so the refresh of a run that ends at once may come in first; start itself sends
+        /// <paramref name="ownRefreshes"/> refreshes before the run.</summary>
+        Configuration RunAndWait(Configuration cfg, Action start, int ownRefreshes = 0)
         {
             var mark = watcher.Count;
             start();
-            Assert.True(watcher.WaitFor(mark, n => n.SkipWhile(x => !IsStart(x, cfg)).Skip(1).Any(x => x.Type == NotificationType.Refresh), RunTimeout),
+            Assert.True(watcher.WaitFor(mark, n => n.SkipWhile(x => !IsStart(x, cfg)).Skip(1).Any(x => x.Type == NotificationType.Refresh)
+                || n.Any(x => IsStart(x, cfg)) && n.TakeWhile(x => !IsStart(x, cfg)).Count(x => x.Type == NotificationType.Refresh) > ownRefreshes, RunTimeout),
                 $"{cfg.Name} did not run to its end:\n" + string.Join("\n", watcher.Since(mark).Select(x => $"{x.Type} {x.Message}")));
             return svc.GetConfig(cfg.Id);
         }
@@ -386,7 +389,7 @@ namespace Export.Tests
                 cfg.SchedulerStartTime = new TimeSpan(now.Hour, now.Minute, 0);
                 cfg.IntervalTime = TimeSpan.FromMinutes(30);
             }
-            var done = RunAndWait(enabled, () => { Assert.True(svc.UpdateConfig(disabled)); Assert.True(svc.UpdateConfig(enabled)); });
+            var done = RunAndWait(enabled, () => { Assert.True(svc.UpdateConfig(disabled)); Assert.True(svc.UpdateConfig(enabled)); }, 2);
             // the disabled one's refresh may come first
             for (var i = 0; i < 100 && done.StatusOfLastRun == ExecuteStatus.NotRunYet; i++)
             {
@@ -444,7 +447,7 @@ namespace Export.Tests
                 cfg.SchedulerType = ScheduleType.HourMinutesInterval;
                 cfg.SchedulerStartTime = new TimeSpan(now.Hour, now.Minute, 0);
                 cfg.IntervalTime = TimeSpan.FromHours(2);
-                Assert.Equal(ExecuteStatus.OK, RunAndWait(cfg, () => Assert.True(svc.UpdateConfig(cfg))).StatusOfLastRun);
+                Assert.Equal(ExecuteStatus.OK, RunAndWait(cfg, () => Assert.True(svc.UpdateConfig(cfg)), 1).StatusOfLastRun);
                 Assert.Equal(1, Count(db, "tblkeyvalues", "LocationId='farm1/1' AND Name='BirdsAliveAsHatched'"));
 
                 // MissedScheduleJob -> MissedScheduleMonitorJob -> the autogen historical run fills the past days
