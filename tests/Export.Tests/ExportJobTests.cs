@@ -193,15 +193,14 @@ namespace Export.Tests
             registered = true;
         }
 
-        /// <summary>Starts a run and waits for its end: the job's start message, then the refresh after it. Each notification
-        /// goes out on its own task, so the refresh of a run that ends at once may come in first; start itself sends
-        /// <paramref name="ownRefreshes"/> refreshes before the run.</summary>
+        /// <summary>Starts a run and waits for its end: the job's start message and its refresh. Each notification goes out on
+        /// its own task, so a run that ends at once may have its refresh come in first; start itself sends
+        /// <paramref name="ownRefreshes"/> refreshes of its own.</summary>
         Configuration RunAndWait(Configuration cfg, Action start, int ownRefreshes = 0)
         {
             var mark = watcher.Count;
             start();
-            Assert.True(watcher.WaitFor(mark, n => n.SkipWhile(x => !IsStart(x, cfg)).Skip(1).Any(x => x.Type == NotificationType.Refresh)
-                || n.Any(x => IsStart(x, cfg)) && n.TakeWhile(x => !IsStart(x, cfg)).Count(x => x.Type == NotificationType.Refresh) > ownRefreshes, RunTimeout),
+            Assert.True(watcher.WaitFor(mark, n => n.Any(x => IsStart(x, cfg)) && n.Count(x => x.Type == NotificationType.Refresh) > ownRefreshes, RunTimeout),
                 $"{cfg.Name} did not run to its end:\n" + string.Join("\n", watcher.Since(mark).Select(x => $"{x.Type} {x.Message}")));
             return svc.GetConfig(cfg.Id);
         }
