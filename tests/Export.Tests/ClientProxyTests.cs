@@ -29,7 +29,7 @@ namespace Export.Tests
             this.service = service;
         }
 
-        // The netTcpBinding section of 002_Export/App.config (Export.exe.config) by the endpoint's binding name:
+        // The netTcpBinding section of Export/App.config (Export.exe.config) by the endpoint's binding name:
         // Mono cannot look the endpoint up by name in an assembly of WPF types.
         private static NetTcpBinding ClientBinding(string name)
         {
