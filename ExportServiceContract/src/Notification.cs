@@ -15,10 +15,10 @@ namespace ExportService.Contract
         public Notification()
         { }
 
-        public Notification(NotificationType t, string msg)
+        public Notification(NotificationType type, string message)
         {
-            this.Type = t;
-            this.Message = msg;
+            this.Type = type;
+            this.Message = message;
         }
 
         public static readonly Notification RefreshOnly = new Notification(NotificationType.Refresh, null);
