@@ -37,7 +37,7 @@ namespace ObbeTix.Tools2
                         break;
                     }
                 }
-                if (exists == true)
+                if (exists)
                 {
                     this.loggerRepository = LogManager.GetRepository(this.Name);
                 }

@@ -94,7 +94,7 @@ namespace ObbeTix.Tools2
         }
 
         /// <summary>
-        /// SecureString to pain string.
+        /// SecureString to plain string.
         /// </summary>
         /// <returns>The plain string.</returns>
         /// <param name="secureStr">Secure string.</param>
