@@ -1,5 +1,4 @@
 using ExportService.Data;
-using System.Collections.Generic;
 using System.Configuration.Install;
 
 namespace ZenveRix
