@@ -116,35 +116,35 @@ namespace WebAccessClient.Test
         return;
       }
 
-      DateTime newestStart = DateTime.MaxValue;
-      DateTime mostEnd = DateTime.MinValue;
+      DateTime earliestStart = DateTime.MaxValue;
+      DateTime latestEnd = DateTime.MinValue;
 
       foreach(dynamic b in bQ)
       {
-        if(b.AnimalArrival < newestStart)
+        if(b.AnimalArrival < earliestStart)
         {
-          newestStart = b.AnimalArrival;
+          earliestStart = b.AnimalArrival;
         }
 
         if (b.State != "BatchFinished")
         {
           var altE = b.AnimalArrival.AddDays(b.DayNo);
 
-          if(altE > mostEnd)
+          if(altE > latestEnd)
           {
-            mostEnd = altE;
+            latestEnd = altE;
           }
         }
         else
         {
-          if(b.EndTime > mostEnd)
+          if(b.EndTime > latestEnd)
           {
-            mostEnd = b.EndTime;
+            latestEnd = b.EndTime;
           }
         }
       }
 
-      Console.WriteLine("Determined batch range is: " + newestStart + " to " + mostEnd);
+      Console.WriteLine("Determined batch range is: " + earliestStart + " to " + latestEnd);
     }
 
     private static async Task TestKeyvalueHistory(Stopwatch watch)
