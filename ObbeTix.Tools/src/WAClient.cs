@@ -711,12 +711,12 @@ namespace ObbeTix.Tools
                                     Values = resp["values"]?.Values<double>().ToList(),
                                     Colors = resp["colors"]?.Values<string>().ToList()
                                 };
-                            } catch (System.Exception ex)
+                            } catch (Exception ex)
                             {
                                 Log.Error($"ERROR: {ex.Message}\n{cresponse}");
                                 throw;
                             }
-                        };
+                        }
                     }
                     else
                     {
@@ -743,7 +743,7 @@ namespace ObbeTix.Tools
                                         Values = r0["Values"]?.Values<double>().ToList()
                                     };
                                 }
-                            } catch (System.Exception ex)
+                            } catch (Exception ex)
                             {
                                 Log.Error($"ERROR: {ex.Message}\n{cresponse}");
                                 throw;
