@@ -51,8 +51,8 @@ namespace Export.Model
                 NextRun = string.Empty;
             }
 
-            // Compared by numeric value. A status equal to NotProcessed shows as empty.
-            StatusofLastRun = (int)config.StatusOfLastRun == (int)ExecuteStatus.NotRunYet ? string.Empty : config.StatusOfLastRun.ToString();
+            // A status of NotRunYet shows as empty.
+            StatusofLastRun = config.StatusOfLastRun == ExecuteStatus.NotRunYet ? string.Empty : config.StatusOfLastRun.ToString();
 
             if (IsScheduled)
             {
@@ -70,7 +70,7 @@ namespace Export.Model
 
             // CSV targets list the destination path. Database targets list the database name
             // instead.
-            if (config.RecordType == (DestinationType.CSV))
+            if (config.RecordType == DestinationType.CSV)
             {
                 interDbName = $"{Properties.Strings.MainWindow_Field_Name}: {ConfigName}\n{Properties.Strings.MainWindow_Field_WebAccess}: {AccessName}\n{Properties.Strings.MainWindow_Field_WebAccessUrl}: {WAURL}";
 
@@ -92,7 +92,7 @@ namespace Export.Model
                 }
                 else
                 {
-                    // Every scheduler type other than RunDaily (and RunOnce, which never gets
+                    // Every scheduler type other than Daily (and None, which never gets
                     // here) is described as an interval starting at SchedulerStartTime.
                     executionSchedule = string.Format(Properties.Strings.SummaryPageViewModel_ScheduleDescEveryHour, config.IntervalTime.Hours, config.IntervalTime.Minutes, config.SchedulerStartTime.Hours, config.SchedulerStartTime.Minutes);
                 }
