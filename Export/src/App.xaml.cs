@@ -71,12 +71,12 @@ namespace Export
 
             if (attrs.Length > 0)
             {
-                guid = (attrs[0] as System.Runtime.InteropServices.GuidAttribute).Value.ToString();
+                guid = (attrs[0] as System.Runtime.InteropServices.GuidAttribute).Value;
             }
 
             // Only the first argument is checked, without regard to case, so "HIDE" and "hide"
             // both start hidden.
-            if (argumentsList.Count() > 1 && argumentsList[1].ToString().ToLower() == "hide")
+            if (argumentsList.Count() > 1 && argumentsList[1].ToLower() == "hide")
             {
                 IsOnStartupHide = true;
             }
