@@ -30,12 +30,12 @@ namespace ExportService.Core
         private Dictionary<string, object> globalSettings = new Dictionary<string, object>(4);
         private Dictionary<string, IStatusMessageCallback> notify = new Dictionary<string, IStatusMessageCallback>();
 
-        private static Lazy<ExportServer> dataHandler = new Lazy<ExportServer>(() => new ExportServer { baseFolder = ServiceInfo.DataFolderPath });
+        private static Lazy<ExportServer> instance = new Lazy<ExportServer>(() => new ExportServer { baseFolder = ServiceInfo.DataFolderPath });
 
         /// <summary>
         /// Singleton instance
         /// </summary>
-        public static ExportServer Instance { get { return dataHandler.Value; } }
+        public static ExportServer Instance { get { return instance.Value; } }
 
         /// <summary>
         /// Configuration repository
@@ -323,8 +323,8 @@ namespace ExportService.Core
         /// <summary>
         /// Notify a step has been finished to client(s)
         /// </summary>
-        /// <param name="not"></param>
-        private void NotifyClients(Contract.Notification not)
+        /// <param name="notification"></param>
+        private void NotifyClients(Contract.Notification notification)
         {
             lock (notifyLock)
             {
@@ -337,7 +337,7 @@ namespace ExportService.Core
                     {
                         try
                         {
-                            co.Value.Notify(not);
+                            co.Value.Notify(notification);
                         }
                         catch (TimeoutException se)
                         {
@@ -406,9 +406,9 @@ namespace ExportService.Core
         private void StartExistingSchedules()
         {
             //Start existing configs
-            foreach (var abc in Configs.GetAllConfigs())
+            foreach (var cfg in Configs.GetAllConfigs())
             {
-                AddNewSchedule(abc);
+                AddNewSchedule(cfg);
             }
         }
 
@@ -450,7 +450,7 @@ namespace ExportService.Core
             if (cfg.SchedulerType == ScheduleType.Daily)
             {
                 //For daily we can use time belts
-                TimezoneHelper.GetTime(cfg.TimeZoneId, cfg.SchedulerStartTime, out startHour, out startMinute, out int rm);
+                TimezoneHelper.GetTime(cfg.TimeZoneId, cfg.SchedulerStartTime, out startHour, out startMinute, out _);
                 LoggerService.Instance.Debug($"After conversion {startHour}:{startMinute} to timezone = {cfg.TimeZoneId}");
             }
             else
@@ -480,9 +480,9 @@ namespace ExportService.Core
                 else
                 {
                     //For simple trigger, we cannot use the belt because it is not a daily trigger
-                    TimezoneHelper.GetTimeUtc(cfg.TimeZoneId, cfg.SchedulerStartTime, out startHour, out startMinute, out int rd);
+                    TimezoneHelper.GetTimeUtc(cfg.TimeZoneId, cfg.SchedulerStartTime, out startHour, out startMinute, out int dayOffset);
                     //Need to schedule for the next day if it is earlier than the current time
-                    var startDate = today.AddDays(rd);
+                    var startDate = today.AddDays(dayOffset);
                     year = startDate.Year;
                     month = startDate.Month;
                     day = startDate.Day;
@@ -752,7 +752,7 @@ namespace ExportService.Core
 
             if (config.CsvFileOutputOption == CsvOutputOption.Append)
             {
-                filename = $"{filename}.{config.RecordType.ToString( )}";
+                filename = $"{filename}.{config.RecordType}";
             }
             else
             {
