@@ -5,46 +5,46 @@ namespace ExportService.Core
 {
     public sealed class ThreadSafeList<T>
     {
-        private List<T> waHistory = new List<T>();
+        private List<T> items = new List<T>();
 
         public int Count
         { get {
-                lock (waHistory)
+                lock (items)
                 {
-                    return waHistory.Count;
+                    return items.Count;
                 }
             }
         }
 
         public void Clear()
         {
-            lock (waHistory)
+            lock (items)
             {
-                waHistory?.Clear();
+                items?.Clear();
             }
         }
 
         public void Add(IEnumerable<T> kv)
         {
-            lock (waHistory)
+            lock (items)
             {
-                waHistory.AddRange(kv);
+                items.AddRange(kv);
             }
         }
 
         public T Take(int index)
         {
-            lock (waHistory)
+            lock (items)
             {
-                return waHistory[index];
+                return items[index];
             }
         }
 
         public IEnumerable<T> Take(int index, int count)
         {
-            lock (waHistory)
+            lock (items)
             {
-                return waHistory.Skip(index).Take(count).ToList();
+                return items.Skip(index).Take(count).ToList();
             }
         }
     }

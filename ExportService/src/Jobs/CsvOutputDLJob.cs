@@ -15,7 +15,7 @@ namespace ExportService.Jobs
         protected async override Task<WAJobStatus> MainExecution()
         {
             var currentConfig = CurrentConfig;
-            (CurrentProvider).Begin();
+            CurrentProvider.Begin();
 
             var keyvalues = await GetSelectedKeyvalues(true);
 
@@ -24,11 +24,11 @@ namespace ExportService.Jobs
             var csvOutput = keyvalues.Select(kv => kv.ToData());
 
 
-            (CurrentProvider).AddOrUpdateKeyvalue(csvOutput);
+            CurrentProvider.AddOrUpdateKeyvalue(csvOutput);
 
             Log.Debug($"{currentConfig.Name}, keyvalues added");
 
-            if (!(CurrentProvider).Final())
+            if (!CurrentProvider.Final())
             {
                 Log.Error($"Job: {CurrentConfig.Name}, saving to CSV encountered an error");
                 NotifyUIError($"Job: {CurrentConfig.Name}, error writing to CSV output file");

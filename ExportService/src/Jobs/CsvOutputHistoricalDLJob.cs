@@ -42,8 +42,6 @@ namespace ExportService.Jobs
             {
                 if (kv.SupportsHistorical)
                 {
-                    var supportsHistorical = kv.History;
-
                     //set query parameters
                     var queryFilter = kv.GetHistoricalQuery(false);
                     queryFilter.MaxSamples = maxSamples;
@@ -57,7 +55,7 @@ namespace ExportService.Jobs
                     if (histData != null)
                     { 
                         //convert result to  KeyValueData then add to list
-                        var histValue = (IEnumerable<Data.KeyValueData>)null;
+                        IEnumerable<Data.KeyValueData> histValue = null;
 
                         lock (histLock)
                         {
@@ -75,7 +73,6 @@ namespace ExportService.Jobs
 
                             if (result == null)
                             {
-                                var supportsHistorical2 = kv.History;
                                 var missingHistQueryFilter = kv.GetHistoricalQuery(false);
                                 missingHistQueryFilter.MaxSamples = 2; //temporarily set to 2
                                 missingHistQueryFilter.Start = new DateTimeOffset(datefrom.Date, datefrom.Offset);
@@ -117,11 +114,11 @@ namespace ExportService.Jobs
 
                 if (histMissingData != null)
                 {
-                    var hurray = histMissingData.ConvertToList();
+                    var missingValues = histMissingData.ConvertToList();
 
                     lock (histMissLock)
                     {
-                        kvHistoryData.AddRange(hurray);
+                        kvHistoryData.AddRange(missingValues);
                     }
 
                     NotifyUI($"Job: {CurrentConfig.Name}, downloaded {currentIdx}/{totalCount}.");

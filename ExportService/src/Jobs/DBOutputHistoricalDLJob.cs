@@ -127,12 +127,12 @@ namespace ExportService.Jobs
 		async Task SmartCheckAndDownload(bool forcedHistoryDownload)
 		{
 
-			if (!ExportServer.Instance.TryGetSetting("historicalDownloadDailyFill", out bool _shouldPerformMissedSchedulingCheck, false))
+			if (!ExportServer.Instance.TryGetSetting("historicalDownloadDailyFill", out bool fillDaily, false))
 			{
-				_shouldPerformMissedSchedulingCheck = true;
+				fillDaily = true;
 			}
 
-			if (!_shouldPerformMissedSchedulingCheck && !forcedHistoryDownload)
+			if (!fillDaily && !forcedHistoryDownload)
 			{
 				Log.Info($"{histMsgHeader}, waiting for all enqueuing jobs");
 				return;
@@ -337,8 +337,8 @@ namespace ExportService.Jobs
 				if (totalData > count)
 				{
 					var dataTakeSize = ((totalData - count) > 100) ? 100 : totalData - count;
-					var tuples = waHistory.Take(count, dataTakeSize);
-					UploadHistory(tuples, count, totalData);
+					var chunk = waHistory.Take(count, dataTakeSize);
+					UploadHistory(chunk, count, totalData);
 					count += dataTakeSize;
 					NotifyUI($"Job: {CurrentConfig.Name}, saving to database ({count}/{totalData})");
 				}
@@ -349,13 +349,13 @@ namespace ExportService.Jobs
 			}
 		}
 
-		void UploadHistory(IEnumerable<KeyValueData> tuple, int index, int total)
+		void UploadHistory(IEnumerable<KeyValueData> keyvalues, int index, int total)
 		{
 			try
 			{
-				ErrorCode errorCode = CurrentProvider.AddOrUpdateKeyvalue(tuple);
-				string keyName = tuple.First().Name;
-				string locName = tuple.First().LocationId;
+				ErrorCode errorCode = CurrentProvider.AddOrUpdateKeyvalue(keyvalues);
+				string keyName = keyvalues.First().Name;
+				string locName = keyvalues.First().LocationId;
 				if (!DBJobHelper.IsStored(errorCode))
 				{
 					Log.Warn($"History upload FAILED for {keyName} {index+1}/{total} {locName}");

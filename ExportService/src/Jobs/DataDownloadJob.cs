@@ -149,7 +149,7 @@ namespace ExportService.Jobs
                         Log.Debug($"Job: {CurrentConfig.Name}, starting output");
                         Log.Info($"Job download start time: {DateTime.Now}");
 
-                        SetOutputFarmLocations((WAClient.WAVersion == 2)); //For cases wherein the user is changed, previous locations are not valid anymore
+                        SetOutputFarmLocations(WAClient.WAVersion == 2); //For cases wherein the user is changed, previous locations are not valid anymore
                         output = await MainExecution();
 
                         if (output == WAJobStatus.OK)
@@ -252,7 +252,6 @@ namespace ExportService.Jobs
         protected async Task<IEnumerable<WAOKeyvalue>> GetSelectedKeyvalues(bool onlyIncludeCurrentlyAvailableKeyvalues = true)
         {
             var currentConfig = CurrentConfig;
-            var outputOption = currentConfig.CsvFileOutputOption;
 
             var selectedKeyinfos = currentConfig.CsvKeyValues;
 

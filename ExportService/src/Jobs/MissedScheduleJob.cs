@@ -42,22 +42,22 @@ namespace ExportService.Jobs
         private async System.Threading.Tasks.Task<JobKey> CreateJobMonitor(IScheduler scheduler)
         {
             // Every job must have a unique name.
-            JobKey latestFilesMonitorJobKey = new JobKey(MissedScheduleMonitorJob.ID);
+            JobKey monitorJobKey = new JobKey(MissedScheduleMonitorJob.ID);
 
             // If the job detail doesn't already exist, create it.
-            if (await scheduler.CheckExists(latestFilesMonitorJobKey) == false)
+            if (await scheduler.CheckExists(monitorJobKey) == false)
             {
                 // Create the MissedScheduleMonitorJob and provide the identity of this job
-                IJobDetail latestFilesMonitorJob = JobBuilder.Create<MissedScheduleMonitorJob>()
-                                                                .WithIdentity(latestFilesMonitorJobKey)
+                IJobDetail monitorJob = JobBuilder.Create<MissedScheduleMonitorJob>()
+                                                                .WithIdentity(monitorJobKey)
                                                                 .StoreDurably()
                                                                 .Build();
 
                 // Add it to the Scheduler so its associated triggers can run it whenever they trigger.
-                await scheduler.AddJob(latestFilesMonitorJob, replace: true, storeNonDurableWhileAwaitingScheduling: true);
+                await scheduler.AddJob(monitorJob, replace: true, storeNonDurableWhileAwaitingScheduling: true);
             }
 
-            return latestFilesMonitorJobKey;
+            return monitorJobKey;
         }
     }
 }

@@ -9,7 +9,7 @@ using System;
 
 namespace ExportService.Jobs
 {
-    [DisallowConcurrentExecutionAttribute]
+    [DisallowConcurrentExecution]
     class MissedScheduleMonitorJob : IJob
     {
         public const string ID = "MissedScheduleMonitorJob-1";
@@ -20,16 +20,16 @@ namespace ExportService.Jobs
             // While the queue isn't empty, run the jobs
             while (Core.ExportServer.Instance.DelayedTaskQueue.IsEmpty == false)
             {
-                string cfg = Core.ExportServer.Instance.DelayedTaskQueue.Peek();
-                if (cfg == null) {
+                string configId = Core.ExportServer.Instance.DelayedTaskQueue.Peek();
+                if (configId == null) {
 					// Silently remove the null from the queue and continue
 					Core.ExportServer.Instance.DelayedTaskQueue.Dequeue();
 					Log.Debug($"cfg is null and queue has = {Core.ExportServer.Instance.DelayedTaskQueue.Count} items");
 					continue;
 				}
-                Log.Debug($"Task to run = {cfg}");
+                Log.Debug($"Task to run = {configId}");
 
-                JobKey key = Core.ExportServer.Instance.TriggerJobHistorical(cfg);
+                JobKey key = Core.ExportServer.Instance.TriggerJobHistorical(configId);
             
                 // Wait for at least 10 seconds for it to start running otherwise it thinks it is done
                 Thread.Sleep(TimeSpan.FromSeconds(10));
@@ -46,7 +46,7 @@ namespace ExportService.Jobs
                     Thread.Sleep(TimeSpan.FromMinutes(1));
                 }
 
-                Log.Debug($"Removing task {cfg}");
+                Log.Debug($"Removing task {configId}");
                 // Now remove the task from the queue
                 Core.ExportServer.Instance.DelayedTaskQueue.Dequeue();
             }
