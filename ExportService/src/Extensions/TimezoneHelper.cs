@@ -7,11 +7,11 @@ namespace ExportService.Extensions
     {
         public static DateTimeOffset ConvertDateTimeOffsetToSpecificTZ(this DateTimeOffset localTime, string timezoneId)
         {
-            return new DateTimeOffset(localTime.Ticks, GetTimeZonInfo(timezoneId).GetUtcOffset(localTime));
+            return new DateTimeOffset(localTime.Ticks, GetTimeZoneInfo(timezoneId).GetUtcOffset(localTime));
 
         }
 
-        private static TimeZoneInfo GetTimeZonInfo(string timezoneId)
+        private static TimeZoneInfo GetTimeZoneInfo(string timezoneId)
         {
             TimeZoneInfo tz = TimeZoneInfo.Local;
 
@@ -56,11 +56,11 @@ namespace ExportService.Extensions
             dayOffset = 0;
             DateTime dt = DateTime.UtcNow;
 
-            TimeSpan localUtc = tzFarm.GetUtcOffset(dt);
-            TimeSpan localize = tzLocal.GetUtcOffset(dt);
+            TimeSpan farmOffset = tzFarm.GetUtcOffset(dt);
+            TimeSpan localOffset = tzLocal.GetUtcOffset(dt);
 
-            int h = localTime.Hours - localUtc.Hours + localize.Hours;
-            int m = localTime.Minutes - localUtc.Minutes + localize.Minutes;
+            int h = localTime.Hours - farmOffset.Hours + localOffset.Hours;
+            int m = localTime.Minutes - farmOffset.Minutes + localOffset.Minutes;
 
             if (m >= 60)
             {
@@ -88,15 +88,15 @@ namespace ExportService.Extensions
             minute = m;
         }
 
-        public static void GetTimeUtc(string timezoneId, System.TimeSpan localTime, out int hour, out int minute, out int dayOffset)
+        public static void GetTimeUtc(string timezoneId, TimeSpan localTime, out int hour, out int minute, out int dayOffset)
         {
-            TimeZoneInfo tzLocal = TimeZoneInfo.Local;
+            TimeZoneInfo tzFarm = TimeZoneInfo.Local;
 
             if (string.IsNullOrWhiteSpace(timezoneId) == false)
             {
                 try
                 {
-                    tzLocal = System.TimeZoneInfo.FindSystemTimeZoneById(timezoneId);
+                    tzFarm = TimeZoneInfo.FindSystemTimeZoneById(timezoneId);
                 }
                 catch
                 {
@@ -106,9 +106,9 @@ namespace ExportService.Extensions
             dayOffset = 0;
             DateTime dt = DateTime.UtcNow;
 
-            TimeSpan localUtc = tzLocal.GetUtcOffset(dt);
-            int h = localTime.Hours - localUtc.Hours;
-            int m = localTime.Minutes - localUtc.Minutes;
+            TimeSpan farmOffset = tzFarm.GetUtcOffset(dt);
+            int h = localTime.Hours - farmOffset.Hours;
+            int m = localTime.Minutes - farmOffset.Minutes;
 
             if (m >= 60)
             {
@@ -136,7 +136,7 @@ namespace ExportService.Extensions
             minute = m;
         }
 
-        public static void GetTimeUtc(System.TimeSpan localTime, out int hour, out int minute, out int dayOffset)
+        public static void GetTimeUtc(TimeSpan localTime, out int hour, out int minute, out int dayOffset)
         {
             TimeZoneInfo tzLocal = TimeZoneInfo.Local;
 
