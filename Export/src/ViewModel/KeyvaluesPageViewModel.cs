@@ -31,7 +31,7 @@ namespace Export.ViewModel
         private ConfigWizardViewModel.SupportedWebAccessVersion supportedWebAccessVersion;
 
         private ObservableCollection<KeyInfo> selectedKVs;
-        private ObservableCollection<KvDataDX> treeDataDX1;
+        private ObservableCollection<KvDataDX> actualKeyvalues;
 
         private RelayCommand<KeyEventArgs> removeFromListCommand;
         private RelayCommand<Object> rightcommand;
@@ -202,11 +202,11 @@ namespace Export.ViewModel
         {
             get
             {
-                return this.treeDataDX1;
+                return this.actualKeyvalues;
             }
             private set
             {
-                this.treeDataDX1 = value;
+                this.actualKeyvalues = value;
                 OnPropertyChanged("ActualKeyvalues");
             }
         }
@@ -305,10 +305,10 @@ namespace Export.ViewModel
         public void AddToSelection(object obj)
         {
             KeyvaluesPageView v = obj as KeyvaluesPageView;
-            var issl = v?.treeListView1.DataControl.SelectedItems;
-            if (issl == null || issl.Count == 0) return;
+            var selectedItems = v?.treeListView1.DataControl.SelectedItems;
+            if (selectedItems == null || selectedItems.Count == 0) return;
 
-            if (issl[0] is KvDataDX selected)
+            if (selectedItems[0] is KvDataDX selected)
             {
                 if (selected.KeyInfo != null)
                 {
@@ -603,20 +603,20 @@ namespace Export.ViewModel
 
         private ObservableCollection<KeyInfo> PopulateSelectedKV(List<ExportService.Contract.KeyInfo> preselected)
         {
-            var selser = new ObservableCollection<KeyInfo>();
+            var selection = new ObservableCollection<KeyInfo>();
             if (preselected != null)
             {
                 foreach (var x in preselected)
                 {
-                    var svek = allKeyinfos.Where(x1 => x1.Category == x.Category && x1.Name == x.Name).SingleOrDefault();
-                    if (svek != null)
+                    var keyInfo = allKeyinfos.Where(x1 => x1.Category == x.Category && x1.Name == x.Name).SingleOrDefault();
+                    if (keyInfo != null)
                     {
-                        selser.Add(svek);
+                        selection.Add(keyInfo);
                     }
                 }
             }
 
-            if (preselected == null || preselected.Count == 0 || selser.Count == 0)
+            if (preselected == null || preselected.Count == 0 || selection.Count == 0)
             {
                 // Every destination (001 has CSV, MySQL and SQL Server; no query destination) takes
                 // its default key values from the templates, for a new and an edited configuration.
@@ -627,13 +627,13 @@ namespace Export.ViewModel
                 {
                     if (selectKeyvalues(x))
                     {
-                        selser.Add(x);
+                        selection.Add(x);
                     }
                 }
             }
 
 
-            return selser;
+            return selection;
         }
 
         #endregion

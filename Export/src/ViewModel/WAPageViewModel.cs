@@ -443,22 +443,22 @@ namespace Export.ViewModel
 
         private void DelClick(object obj)
         {
-            WAccess deletariurl = obj as WAccess;
-            if (configRepository.IsWAUrlUsernameUsed(deletariurl.WAUrl, deletariurl.Username))
+            WAccess waToDelete = obj as WAccess;
+            if (configRepository.IsWAUrlUsernameUsed(waToDelete.WAUrl, waToDelete.Username))
             {
-                MessageBox.Show(string.Format(Strings.WAPageViewModel_DelWA_WAInUse, deletariurl.AccessName),
+                MessageBox.Show(string.Format(Strings.WAPageViewModel_DelWA_WAInUse, waToDelete.AccessName),
                                 Strings.WAPageViewModel_DelWA_MessageTitle,
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Warning);
                 return;
             }
 
-            if (System.Windows.MessageBox.Show(string.Format(Strings.WAPageViewModel_DelWA_Delete, deletariurl.AccessName),
+            if (System.Windows.MessageBox.Show(string.Format(Strings.WAPageViewModel_DelWA_Delete, waToDelete.AccessName),
                                         Strings.WAPageViewModel_DelWA_MessageTitle,
                                         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
-            if (waccessRepository.RemoveWAUrl(deletariurl))
+            if (waccessRepository.RemoveWAUrl(waToDelete))
                 PopulateKnownWASystems();
         }
 
@@ -468,8 +468,8 @@ namespace Export.ViewModel
                 return;
 
             FrameworkElement element = pwd;
-            var bindingaexpression = element.GetBindingExpression(TextEditBase.TextProperty);
-            bindingaexpression?.UpdateSource();
+            var bindingExpression = element.GetBindingExpression(TextEditBase.TextProperty);
+            bindingExpression?.UpdateSource();
         }
 
         #endregion
