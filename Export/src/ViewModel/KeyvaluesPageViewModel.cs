@@ -539,7 +539,7 @@ namespace Export.ViewModel
                 {
                     try
                     {
-                        using (Stream s = (Stream)saveFileDialog1.OpenFile())
+                        using (Stream s = saveFileDialog1.OpenFile())
                         {
                             Export.DataAccess.KeyvalueTemplates.SaveAsTemplate(s, selectedKVs.ToList());
                             s.Flush();
@@ -574,7 +574,7 @@ namespace Export.ViewModel
                 {
                     try
                     {
-                        using (Stream s = (Stream)openFileDialog1.OpenFile())
+                        using (Stream s = openFileDialog1.OpenFile())
                         {
                             var x = new List<KeyInfo>();
                             Export.DataAccess.KeyvalueTemplates.LoadFromTemplate(s, x);
@@ -618,7 +618,7 @@ namespace Export.ViewModel
 
             if (preselected == null || preselected.Count == 0 || selection.Count == 0)
             {
-                // Every destination (001 has CSV, MySQL and SQL Server; no query destination) takes
+                // Every destination (the service has CSV, MySQL and SQL Server; no query destination) takes
                 // its default key values from the templates, for a new and an edited configuration.
                 var kis = this.keyvalueTemplates.GetAllKeyinfos();
                 Func<KeyInfo, bool> selectKeyvalues = x2 => { return kis.Any(y => x2.Name == y.Name && x2.Category == y.Category); };

@@ -78,7 +78,7 @@ namespace Export.Views
             {
                 if (ShowNotAvailableKeyvaluesCheckBox.IsChecked.HasValue)
                 {
-                    DevExpress.Data.Filtering.CriteriaOperator crit = new DevExpress.Data.Filtering.BinaryOperator(KeyvalueTreeNodeTypeColumn.FieldName, 2, DevExpress.Data.Filtering.BinaryOperatorType.Equal);
+                    DevExpress.Data.Filtering.CriteriaOperator crit = new DevExpress.Data.Filtering.BinaryOperator(KeyvalueTreeNodeTypeColumn.FieldName, (int)KeyvalueTreeNodeType.KeyvalueNode, DevExpress.Data.Filtering.BinaryOperatorType.Equal);
                     crit &= new DevExpress.Data.Filtering.BinaryOperator(KeyvalueTreeSelectedColumn.FieldName, false, DevExpress.Data.Filtering.BinaryOperatorType.Equal);
                     if (ShowAdvancedKeyvaluesCheckBox.IsChecked.Value == false)
                     {
