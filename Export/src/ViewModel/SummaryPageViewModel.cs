@@ -120,7 +120,7 @@ namespace Export.ViewModel
             {
                App.SQLServerSettings.Sync();
 
-               Export.Services.LoggerService.Instance.Debug("Server: " + App.SQLServerSettings.Server, 130, "SchedulePath");
+               Export.Services.LoggerService.Instance.Debug("Server: " + App.SQLServerSettings.Server);
 
                return string.Format("Server={0}; Database={1}", App.SQLServerSettings.Server, config.DatabaseName);
             }

@@ -143,10 +143,6 @@ namespace Export.Views
             notificationIcon.Visible = true;
         }
 
-        static MainWindow()
-        {
-        }
-
         private void Traystartupchecktick(System.Windows.Forms.MenuItem traymenu)
         {
             RegistryKey startupkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
