@@ -75,13 +75,13 @@ namespace ExportService.CacheReport
 
         public void ExecuteCacheReport()
         {
-            Log.Debug(string.Format("Creating cache report for {0}", currentFarm), 55, "ExecuteCacheReport");
+            Log.Debug(string.Format("Creating cache report for {0}", currentFarm));
             if (string.IsNullOrEmpty(currentFarm))
                 return;
             List<LocationData> locations = new List<LocationData>();
             if(dbProvider.GetLocations(string.Empty, ref locations) != ErrorCode.OK)
             {
-                Log.Error(string.Format("{0}: Failed to get locations from database", currentFarm), 65, "ExecuteCacheReport");
+                Log.Error(string.Format("{0}: Failed to get locations from database", currentFarm));
                 return;
             }
             IEnumerable<LocationData> locationlist = locations.Where(x => x.LocationId.Contains(currentFarm));
@@ -151,7 +151,7 @@ namespace ExportService.CacheReport
                 else if (farmAppType == FarmApplicationType.Breeder)
                     dbProvider.AddOrUpdateCategoryBreederReport(reportdata);
             }
-            Log.Debug("ExecuteCacheReport: End.", 142, "ExecuteCacheReport");
+            Log.Debug("ExecuteCacheReport: End.");
         }
 
 
