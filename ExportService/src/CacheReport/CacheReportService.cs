@@ -252,21 +252,21 @@ namespace ExportService.CacheReport
 
             if (appType == FarmApplicationType.Broiler)
             {
-                string bAC = string.Empty;
-                string wAC = string.Empty;
-                string bAC2 = string.Empty;
-                string wAC2 = string.Empty;
-                string cAC = string.Empty;
-                string cAC2 = string.Empty;
-                string fpa = string.Empty;
-                string wpa = string.Empty;
-                string fpa2 = string.Empty;
-                string wpa2 = string.Empty;
+                string weight = string.Empty;
+                string refWeight = string.Empty;
+                string dailyGain = string.Empty;
+                string refDailyGain = string.Empty;
+                string feed = string.Empty;
+                string refFeed = string.Empty;
+                string water = string.Empty;
+                string refWater = string.Empty;
                 string fcr = string.Empty;
-                string fcr2 = string.Empty;
+                string refFcr = string.Empty;
                 string pef = string.Empty;
-                string pef2 = string.Empty;
-                int ivy = -1;
+                string refPef = string.Empty;
+                string mortality = string.Empty;
+                string refMortality = string.Empty;
+                int birdsAlive = -1;
 
                 var key1 = keyvalues.Where(x => x.Name == "BirdsAliveAsHatched" && x.Category == "BroilerProdCategory");
                 var key2 = keyvalues.Where(x => x.Name == "BroilerGroupWeightAsHatched" && x.Category == "BroilerProdCategory");
@@ -285,87 +285,87 @@ namespace ExportService.CacheReport
 
                 if (key1 != null)
                 {
-                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivy);
+                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out birdsAlive);
                 }
                 if (key2 != null)
                 {
-                    bAC = GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
-                    bAC2 = GetAllHouseKYonBatch_FL(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    weight = GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    dailyGain = GetAllHouseKYonBatch_FL(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key3 != null)
                 {
-                    wAC = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
-                    wAC2 = GetAllHouseKYonBatch_FL(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refWeight = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refDailyGain = GetAllHouseKYonBatch_FL(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key4 != null)
                 {
-                    cAC = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                  
+                    feed = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                  
                 }
                 if (key5 != null)
                 {
-                    cAC2 = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refFeed = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key6 != null)
                 {
-                    fpa = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    water = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key7 != null)
                 {
-                    wpa = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refWater = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key8 != null)
                 {
-                    fpa2 = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    fcr = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key9 != null)
                 {
-                    wpa2 = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refFcr = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key10 != null)
                 {
-                    fcr = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    pef = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key11 != null)
                 {
-                    fcr2 = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refPef = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if(key12 != null)
                 {
-                    pef = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    mortality = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key13 != null)
                 {
-                    pef2 = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refMortality = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
 
-                CategoryReportData tr11 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), ivy, bAC, bAC2, cAC, fpa, fpa2, fcr, pef);
+                CategoryReportData tr11 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), birdsAlive, weight, dailyGain, feed, water, fcr, pef, mortality);
                 reportdata.Add(tr11);
 
-                CategoryReportData tr12 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), ivy, wAC, wAC2, cAC2, wpa, wpa2, fcr2, pef2);
+                CategoryReportData tr12 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes, bl[0].TimeStamp.Date, bl[0].Name, ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches), birdsAlive, refWeight, refDailyGain, refFeed, refWater, refFcr, refPef, refMortality);
                 reportdata.Add(tr12);
             }
             else if(appType == FarmApplicationType.Breeder)
             {
-                string bAF = string.Empty;
-                string bAF2 = string.Empty;
-                string bAM = string.Empty;
-                string wAF = string.Empty;
-                string wAF2 = string.Empty;
-                string wAM = string.Empty;
-                string wAM2 = string.Empty;
-                string cAF = string.Empty;
-                string cAM = string.Empty;
-                string cAF2 = string.Empty;
-                string cAM2 = string.Empty;
-                string fpaF = string.Empty;
-                string fpaM = string.Empty;
-                string fpaF2 = string.Empty;
-                string wpaF = string.Empty;
-                string wpaM = string.Empty;
-                string wpaF2 = string.Empty;
-                string wpaM2 = string.Empty;
-                int ivyF = -1;
-                int ivyM = -1;
+                string henHoused = string.Empty;
+                string refHenHoused = string.Empty;
+                string weightFemale = string.Empty;
+                string eggsPerBird = string.Empty;
+                string refEggsPerBird = string.Empty;
+                string refWeightFemale = string.Empty;
+                string weightMale = string.Empty;
+                string henWeek = string.Empty;
+                string refWeightMale = string.Empty;
+                string refHenWeek = string.Empty;
+                string feedFemale = string.Empty;
+                string refFeedFemale = string.Empty;
+                string refFeedMale = string.Empty;
+                string feedMale = string.Empty;
+                string mortalityFemale = string.Empty;
+                string mortalityMale = string.Empty;
+                string refMortalityFemale = string.Empty;
+                string refMortalityMale = string.Empty;
+                int birdsAliveFemale = -1;
+                int birdsAliveMale = -1;
                 var key1 = keyvalues.Where(x => x.Name == "BirdsAliveFemale" && x.Category == "BreederProdCategory");
                 var key2 = keyvalues.Where(x => x.Name == "BirdsAliveMale" && x.Category == "BreederProdCategory");
                 var key3 = keyvalues.Where(x => x.Name == "HenHousedPerDay" && x.Category == "BreederProdCategory");
@@ -389,97 +389,97 @@ namespace ExportService.CacheReport
 
                 if (key1 != null)
                 {
-                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivyF);
+                    Int32.TryParse(GetAllHouseKYonBatch(key1, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out birdsAliveFemale);
                 }
                 if (key2 != null)
                 {
-                    Int32.TryParse(GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out ivyM);
+                    Int32.TryParse(GetAllHouseKYonBatch(key2, batches, keyinformation, KeyInformationData.WeekCalcType.Accumulate), out birdsAliveMale);
                 }
                 if (key3 != null)
                 {
-                    bAF = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    henHoused = GetAllHouseKYonBatch(key3, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key12 != null)
                 {
-                    bAF2 = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refHenHoused = GetAllHouseKYonBatch(key12, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key4 != null)
                 {
-                    cAF = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    henWeek = GetAllHouseKYonBatch(key4, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key13 != null)
                 {
-                    cAF2 = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refHenWeek = GetAllHouseKYonBatch(key13, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key5 != null)
                 {
-                    wAF = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                   
+                    eggsPerBird = GetAllHouseKYonBatch(key5, batches, keyinformation, KeyInformationData.WeekCalcType.Average);                   
                 }
                 if (key14 != null)
                 {
-                    wAF2 = GetAllHouseKYonBatch(key14, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refEggsPerBird = GetAllHouseKYonBatch(key14, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key6 != null)
                 {
-                    bAM = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    weightFemale = GetAllHouseKYonBatch(key6, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key15 != null)
                 {
-                    wAM = GetAllHouseKYonBatch(key15, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refWeightFemale = GetAllHouseKYonBatch(key15, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key7 != null)
                 {
-                    wAM2 = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    weightMale = GetAllHouseKYonBatch(key7, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key16 != null)
                 {
-                    cAM = GetAllHouseKYonBatch(key16, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refWeightMale = GetAllHouseKYonBatch(key16, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key8 != null)
                 {
-                    cAM2 = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    feedFemale = GetAllHouseKYonBatch(key8, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key17 != null)
                 {
-                    fpaF = GetAllHouseKYonBatch(key17, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refFeedFemale = GetAllHouseKYonBatch(key17, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key9 != null)
                 {
-                    fpaF2 = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    feedMale = GetAllHouseKYonBatch(key9, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key18 != null)
                 {
-                    fpaM = GetAllHouseKYonBatch(key18, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refFeedMale = GetAllHouseKYonBatch(key18, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key10 != null)
                 {
-                    wpaF = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    mortalityFemale = GetAllHouseKYonBatch(key10, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key19 != null)
                 {
-                    wpaF2 = GetAllHouseKYonBatch(key19, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refMortalityFemale = GetAllHouseKYonBatch(key19, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key11 != null)
                 {
-                    wpaM = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    mortalityMale = GetAllHouseKYonBatch(key11, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
                 if (key20 != null)
                 {
-                    wpaM2 = GetAllHouseKYonBatch(key20, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
+                    refMortalityMale = GetAllHouseKYonBatch(key20, batches, keyinformation, KeyInformationData.WeekCalcType.Average);
                 }
 
                 CategoryReportData tr13 = new CategoryReportData(currentFarm, batchType, ReferenceOption.no,
                     bl[0].TimeStamp.Date, bl[0].Name,
                     ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches),
-                    ivyF, ivyM, bAF, cAF, wAF, bAM, wAM2,
-                    cAM2, fpaF2, wpaF, wpaM);
+                    birdsAliveFemale, birdsAliveMale, henHoused, henWeek, eggsPerBird, weightFemale, weightMale,
+                    feedFemale, feedMale, mortalityFemale, mortalityMale);
                 reportdata.Add(tr13);
 
                 CategoryReportData tr14 = new CategoryReportData(currentFarm, batchType, ReferenceOption.yes,
                     bl[0].TimeStamp.Date, bl[0].Name,
                     ((bl[0].State == "BatchFinished") ? bl[0].FinishTime.DateTime : bl[0].TimeStamp), hl.Count, GetAverageLastDay(batches),
-                    ivyF, ivyM, bAF2, cAF2, wAF2, wAM, cAM,
-                    fpaF, fpaM, wpaF2, wpaM2);
+                    birdsAliveFemale, birdsAliveMale, refHenHoused, refHenWeek, refEggsPerBird, refWeightFemale, refWeightMale,
+                    refFeedFemale, refFeedMale, refMortalityFemale, refMortalityMale);
                 reportdata.Add(tr14);
             }
             return reportdata;
