@@ -119,9 +119,9 @@ namespace ExportService.CacheReport
                 || x.State.Equals("BatchStarted"))
                 .OrderBy(y => y.LocationId).ThenByDescending(z => z.AnimalArrival);
             List<BatchData> prevbatch = GetBatchCat(batches, BatchMinDayNo);
-            List<BatchData> bps = GetBatchCat(batches, BatchMinDayNo);
+            List<BatchData> prev2ndbatch = GetBatchCat(batches, BatchMinDayNo);
             List<LocationData> housedistlist = locationlist.Where(x => x.Type.ToLowerInvariant() == "house").ToList();
-            bps = RemoveFirstBatch(bps, housedistlist);
+            prev2ndbatch = RemoveFirstBatch(prev2ndbatch, housedistlist);
             KeyInformationRepository repo = new KeyInformationRepository();
             List<KeyInformationData> keyinformation = repo.LoadKeyInfo();
 
@@ -142,9 +142,9 @@ namespace ExportService.CacheReport
                 {
                     reportdata.AddRange(GetCategoryReport(keyinformation, prevbatch, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.prevbatch));
                 }
-                if(bps != null && bps.Count() > 0)
+                if(prev2ndbatch != null && prev2ndbatch.Count() > 0)
                 {
-                    reportdata.AddRange(GetCategoryReport(keyinformation, bps, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.prev2ndbatch));
+                    reportdata.AddRange(GetCategoryReport(keyinformation, prev2ndbatch, keyvalues, locationlist, filteredkeyvalues, farmAppType, BatchType.prev2ndbatch));
                 }
                 if (farmAppType == FarmApplicationType.Broiler)
                     dbProvider.AddOrUpdateCategoryBroilerReport(reportdata);
@@ -157,9 +157,9 @@ namespace ExportService.CacheReport
 
         private List<CategoryReportBioData> GetBioReport(List<CategoryKeyvalueData> keyvalues, List<KeyInformationData> keyinformation)
         {
-            List<CategoryReportBioData> tt = new List<CategoryReportBioData>();
+            List<CategoryReportBioData> biodatalist = new List<CategoryReportBioData>();
             int[] reportyear = new int[3];
-            int[] numofweeks = new int[3];
+            int[] numofsystems = new int[3];
             reportyear[0] = DateTime.Now.Year;
             reportyear[1] = DateTime.Now.Year - 1;
             reportyear[2] = DateTime.Now.Year - 2;
@@ -167,9 +167,9 @@ namespace ExportService.CacheReport
             {
                 DateTime sd = new DateTime(reportyear[j], 1, 1, 0, 0, 0);
                 DateTime fd = new DateTime(reportyear[j], 12, 31, 23, 59, 59);
-                var keyef = keyvalues.Where(x => x.Category == "Bio").ToList();
+                var biokeyvalues = keyvalues.Where(x => x.Category == "Bio").ToList();
                 // the air cleaning systems (locations) with values in the report year
-                numofweeks[j] = keyef.Where(x => x.KvTimeStamp >= sd && x.KvTimeStamp <= fd).Select(x => x.LocationId).Distinct().Count();
+                numofsystems[j] = biokeyvalues.Where(x => x.KvTimeStamp >= sd && x.KvTimeStamp <= fd).Select(x => x.LocationId).Distinct().Count();
                 string conductivity1 = string.Empty;
                 string conductivity2 = string.Empty;
                         
@@ -184,18 +184,18 @@ namespace ExportService.CacheReport
                     conductivity2 = GetAllHouseKY(kvlist2, keyinformation, KeyInformationData.WeekCalcType.Average, sd, fd);
                 }
 
-                if (keyef.Count > 0 && numofweeks[j] > 0)
+                if (biokeyvalues.Count > 0 && numofsystems[j] > 0)
                 {
-                    CategoryReportBioData tG = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofweeks[j], conductivity1, conductivity2);
-                    tt.Add(tG);
+                    CategoryReportBioData biodata = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofsystems[j], conductivity1, conductivity2);
+                    biodatalist.Add(biodata);
                 }
-                else if (keyef.Count > 0 && numofweeks[j] <= 0 && numofweeks[0] > 0)
+                else if (biokeyvalues.Count > 0 && numofsystems[j] <= 0 && numofsystems[0] > 0)
                 {
-                    CategoryReportBioData tU = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofweeks[0], conductivity1, conductivity2);
-                    tt.Add(tU);
+                    CategoryReportBioData biodata = new CategoryReportBioData(currentFarm, reportyear[j], DateTime.Now, numofsystems[0], conductivity1, conductivity2);
+                    biodatalist.Add(biodata);
                 }
             }
-            return tt;
+            return biodatalist;
         }
         private List<CategoryReportData> GetCategoryReport(List<KeyInformationData> keyinformation, IEnumerable<BatchData> batchData, List<CategoryKeyvalueData> keyvalues, IEnumerable<LocationData> locations, List<string> filteredKeyvalues, FarmApplicationType appType, BatchType batchType)
         {
