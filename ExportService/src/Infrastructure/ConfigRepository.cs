@@ -40,7 +40,7 @@ namespace ExportService.Infrastructure
                 {
                     // Copy base config from the entry assembly folder
                     var sourcePath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), @"configs\filteredkeyvalues.xml");
-                    LoggerService.Instance.Info(($"Source path={sourcePath}"));
+                    LoggerService.Instance.Info($"Source path={sourcePath}");
                     File.Copy(sourcePath, KeyvaluePath);
                 }
                 catch (Exception ex)
@@ -188,9 +188,9 @@ namespace ExportService.Infrastructure
                 try
                 {
                     var xml = new XDocument();
-                    var xml2 = new XDocument();
+                    var statusXml = new XDocument();
                     var root = new XElement("Configuration");
-                    var root2 = new XElement("Configuration");
+                    var statusRoot = new XElement("Configuration");
                     foreach (var config in ConfigSettings.Configs)
                     {
                         var configNode = new XElement("config",
@@ -248,7 +248,7 @@ namespace ExportService.Infrastructure
                             configNode.Add(keyInfos);
                         }
 
-                        root2.Add(statusNode);
+                        statusRoot.Add(statusNode);
                         root.Add(configNode);
                     }                   
 
@@ -292,10 +292,10 @@ namespace ExportService.Infrastructure
 
                     xml.Save(ConfigPath);
 
-                    xml2.Declaration = new XDeclaration("1.0", "utf-8", "yes");
-                    xml2.Add(root2);
+                    statusXml.Declaration = new XDeclaration("1.0", "utf-8", "yes");
+                    statusXml.Add(statusRoot);
 
-                    xml2.Save(StatusPath);
+                    statusXml.Save(StatusPath);
 
                     returnValue = true;
                 }
@@ -350,7 +350,7 @@ namespace ExportService.Infrastructure
                         root.Add(statusNode);
                     }
 
-                    var xml = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new object[] { root });                    
+                    var xml = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), root);                    
 
                     xml.Save(StatusPath);
 
